@@ -1,0 +1,65 @@
+using System;
+using System.Net;
+using System.Security.Cryptography;
+using UnityEngine;
+using System.Net.Sockets;
+
+namespace BrilaRex
+{
+    public class UpdateThreadEvent : AbstractThreadEvent
+    {
+        long curLoadSize;
+        /// <summary>
+        /// 此次下载的总大小
+        /// </summary>
+        long downSize;
+        Action<NotiData> func;
+        /// <summary>
+        /// curLoadSize counts bytes fetched before this file, so progress covers the whole batch of
+        /// downSize bytes.
+        /// </summary>
+        public UpdateThreadEvent(long curLoadSize, long downSzie, Action<NotiData> func)
+        {
+            this.curLoadSize = curLoadSize;
+            this.downSize = downSzie;
+            this.func = func;
+        }
+
+        /// <summary>
+        /// evParams[0] is the source URL and evParams[1] the destination path. The download runs
+        /// asynchronously and reports through ProgressChanged.
+        /// </summary>
+        public override void UpdateEvent()
+        {
+            string address = evParams[0].ToString();
+            using (WebClient webClient = new WebClient())
+            {
+                webClient.DownloadProgressChanged +=
+                   new DownloadProgressChangedEventHandler(ProgressChanged);
+                webClient.DownloadFileAsync(
+                    new Uri(address),
+                    evParams[1].ToString());
+            }
+        }
+
+        private void ProgressChanged(object sender, DownloadProgressChangedEventArgs e)
+        {
+            string str = Util.CountSizeString(curLoadSize + e.BytesReceived) + "/"
+                + Util.CountSizeString(downSize);
+            // Example: 40 MB fetched earlier, 10 MB received now and 100 MB total gives 0.5.
+            facade.SendMessageCommand("UpdateProgress", ((float)(curLoadSize + e.BytesReceived))
+                / downSize, str);
+            Debug.Log("下载：" + str);
+            // Completion fires only once every expected byte has arrived, and it passes on the
+            // saved file path.
+            if (e.ProgressPercentage == 100
+                &&
+                e.BytesReceived == e.TotalBytesToReceive
+                &&
+                func != null)
+            { 
+                func(new NotiData("UpdateDownload", evParams[1].ToString()));
+            }
+        }
+    }
+}

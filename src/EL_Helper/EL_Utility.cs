@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace EL_Helper
+{
+    /// <summary>
+    /// Empty holder type.
+    /// </summary>
+    public class EL_Utility 
+    {
+    }
+}
