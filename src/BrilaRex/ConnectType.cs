@@ -1,0 +1,12 @@
+namespace BrilaRex
+{
+    public enum ConnectType
+    {
+        UDT,
+        SOCKET,
+        HTTP,
+        WEBSOCKET,
+        UDTLH,
+        RAKNET
+    }
+}

@@ -1,0 +1,11 @@
+namespace BrilaRex
+{
+    /// <summary>
+    /// Why a connection ended.
+    /// </summary>
+    public enum DisType
+    {
+        Exception,
+        Disconnect
+    }
+}

@@ -1,0 +1,8 @@
+namespace BrilaRex
+{
+    public enum GameSyncType
+    {
+        LockStep,
+        SimpleState
+    }
+}

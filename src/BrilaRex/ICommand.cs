@@ -1,0 +1,7 @@
+namespace BrilaRex
+{
+    public interface ICommand
+    {
+        void Execute(IMessage message);
+    }
+}

@@ -1,0 +1,6 @@
+namespace BrilaRex
+{
+    public interface IPoolManager
+    {
+    }
+}

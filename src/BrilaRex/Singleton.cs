@@ -1,0 +1,6 @@
+namespace BrilaRex
+{
+    public class Singleton<T> where T : class, new()
+    {
+    }
+}

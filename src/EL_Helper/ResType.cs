@@ -1,0 +1,6 @@
+namespace EL_Helper
+{
+    public enum ResType
+    {
+    }
+}
