@@ -1,0 +1,45 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// A fresh engine world for each test: the stand-in's objects destroyed, new data folder, the
+/// game's Resources folder, and the log on.
+/// </summary>
+public static class World
+{
+    public static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+
+    public static string Reset()
+    {
+        EngineLoop.Reset();
+        UnityEngine.Debug.logger.logEnabled = true;
+        string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(data);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
+        Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(Repo, "src/Resources"));
+        Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(data, "StreamingAssets"));
+        return data;
+    }
+
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++) EngineLoop.Frame();
+    }
+
+    /// <summary>
+    /// Runs frames until the condition holds; false when it did not within the time.
+    /// </summary>
+    public static bool RunUntil(Func<bool> condition, double seconds = 10)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(1);
+        }
+        return true;
+    }
+}
