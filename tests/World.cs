@@ -43,3 +43,31 @@ public static class World
         return true;
     }
 }
+
+public static class LuaWorld
+{
+    /// <summary>
+    /// A GameManager object with a started LuaManager, as UpdateMessageCommand starts it, running
+    /// the tests' Lua main placed in the data folder.
+    /// </summary>
+    static BrilaRex.LuaManager s_Last;
+
+    public static BrilaRex.LuaManager Start()
+    {
+        if (s_Last != null) s_Last.Close();
+        string data = World.Reset();
+        string lua = System.IO.Path.Combine(data, "Lua");
+        System.IO.Directory.CreateDirectory(lua);
+        foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(World.Repo, "tests/Lua")))
+        {
+            System.IO.File.Copy(file, System.IO.Path.Combine(lua, System.IO.Path.GetFileName(file)));
+        }
+        GameObject gm = new GameObject("GameManager");
+        gm.tag = "GameManager";
+        BrilaRex.AppFacade.Instance.AddManager<BrilaRex.LuaManager>("LuaManager");
+        BrilaRex.LuaManager manager = BrilaRex.AppFacade.Instance.GetManager<BrilaRex.LuaManager>("LuaManager");
+        manager.InitStart();
+        s_Last = manager;
+        return manager;
+    }
+}

@@ -4,25 +4,52 @@ using LuaInterface;
 namespace BrilaRex
 {
     /// <summary>
-    /// Owns the Lua state.
+    /// Owns the Lua state: it runs the game's Lua from the data folder and calls into it.
     /// </summary>
     public class LuaManager : BaseManager
     {
+        private LuaState lua;
+
+        /// <summary>
+        /// Creates the state, binds the wraps, runs Main.lua from the downloaded Lua folder and
+        /// calls its Main.
+        /// </summary>
         public void InitStart()
         {
+            lua = new LuaState();
+            lua.AddSearchPath(Util.DataPath + ELTools.PackageConfig.LuaTempPath);
+            lua.Start();
+            LuaBinder.Bind(lua);
+            lua.DoFile("Main.lua");
+            CallFunction("Main");
         }
 
+        /// <summary>
+        /// Calls a Lua function by its dotted name and answers its results; null when Lua is not
+        /// started or there is no such function.
+        /// </summary>
         public object[] CallFunction(string funcName, params object[] args)
         {
-            return null;
+            if (lua == null) return null;
+            LuaFunction func = lua.GetFunction(funcName);
+            if (func == null) return null;
+            object[] result = func.Call(args);
+            func.Dispose();
+            return result;
         }
 
         public void LuaGC()
         {
+            if (lua != null) lua.DoString("collectgarbage()");
         }
 
         public void Close()
         {
+            if (lua != null)
+            {
+                lua.Dispose();
+                lua = null;
+            }
         }
     }
 }
