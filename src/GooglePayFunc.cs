@@ -207,8 +207,9 @@ public class GooglePayFunc : MonoBehaviour, IStoreListener
             Debug.Log("TEST ----------------------  ProcessPurchase DATA :    " + string.Format(url, ChannelId, AppConst.UID, appOrderId, ammount, attach
                                                                                 , orderID, signature, signData));
 
+            // The post is form-encoded: the base64 signature's '+' would arrive as a space.
             PostUrl(string.Format(url, ChannelId, AppConst.UID, appOrderId, ammount, attach
-                                        , orderID, signature, signData));
+                                        , orderID, Uri.EscapeDataString(signature), Uri.EscapeDataString(signData)));
 
 
         }
