@@ -77,6 +77,7 @@ namespace UnityEngine
             ResumeCoroutines(false);
             SceneManagement.SceneManager.Step();
             CallEach("LateUpdate");
+            GUILayout.BeginPass();
             CallEach("OnGUI");
             s_InEndOfFrame = true;
             ResumeCoroutines(true);
@@ -97,6 +98,7 @@ namespace UnityEngine
             s_QuitRequested = false;
             Application.targetFrameRate = -1;
             Time.Reset();
+            Input.Reset();
             SceneManagement.SceneManager.Reset();
         }
 

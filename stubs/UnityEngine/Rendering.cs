@@ -138,9 +138,19 @@ namespace UnityEngine
         public static void DrawCube(Vector3 center, Vector3 size) { }
     }
 
+    /// <summary>
+    /// With no screen to draw on, the labels of the last OnGUI pass are kept for the host or a
+    /// test to read.
+    /// </summary>
     public sealed class GUILayout
     {
-        public static void Label(string text) { }
+        static readonly List<string> s_Labels = new List<string>();
+
+        public static IList<string> labels { get { return s_Labels.AsReadOnly(); } }
+
+        public static void Label(string text) { s_Labels.Add(text); }
+
+        internal static void BeginPass() { s_Labels.Clear(); }
     }
 
     public struct UIVertex
