@@ -39,7 +39,7 @@ public class Gradient : BaseMeshEffect
 
     void ApplyGradient(List<UIVertex> vertexList, int start, int end)
     {
-        float bottomY = 0, topY = 0;
+        float bottomY = end > 0 ? vertexList[0].position.y : 0, topY = bottomY;
 
         print(end);
         for (int i = 0; i < end; i++)
@@ -58,7 +58,7 @@ public class Gradient : BaseMeshEffect
         for (int i = 0; i < end; i++)
         {
             var vertex = vertexList[i];
-            vertex.color = Color32.Lerp(topColor, bottomColor, (vertex.position.y + topY) / uiElementHeight);
+            vertex.color = Color32.Lerp(topColor, bottomColor, (vertex.position.y - bottomY) / uiElementHeight);
             vertexList[i] = vertex;
         }
     }

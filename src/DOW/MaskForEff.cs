@@ -18,8 +18,8 @@ namespace DOW{
 	
 	    /// <summary>
 	    /// The clip rect is (left, bottom, right, top) in world space. It is read from the
-	    /// RectTransform on first access and then cached. Setting a different value pushes it to
-	    /// every registered material.
+	    /// RectTransform on first access and then cached until the rect changes. Setting a
+	    /// different value pushes it to every registered material.
 	    /// </summary>
 	    public Vector4 bounds{
 		    get{
@@ -53,6 +53,7 @@ namespace DOW{
 	
 	    protected override void OnRectTransformDimensionsChange(){
 		    base.OnRectTransformDimensionsChange();
+		    inited = false;
 		    SetClipBoundForMaterials();
 	    }
 	

@@ -226,11 +226,10 @@ namespace EL_Helper
 				if(Input.GetMouseButton(0))
 				{
                     // Mouse drag: the direction is normalized, and the magnitude comes from the
-                    // horizontal distance moved divided by 10, so the /100 on the direction has no
-                    // effect.
+                    // distance moved divided by 10, so the /100 on the direction has no effect.
                     Vector3 moveDir = Input.mousePosition - m_touch_0_start;
 
-                    float distance = CalcDistance(Input.mousePosition, m_touch_0_start);
+                    float distance = Vector2.Distance(Input.mousePosition, m_touch_0_start);
                     m_touch_0_start = Input.mousePosition;
                     // 计算单位方向
                     Vector2 dir = new Vector2(moveDir.x / 100, moveDir.y / 100);

@@ -10,7 +10,7 @@ namespace BrilaRex.Extension.DateTimeExtension
         {
             // Whole Unix seconds; Convert.ToInt32 rounds the fraction and overflows past
             // Int32.MaxValue.
-            return Convert.ToInt32((DateTime.UtcNow - _1970).TotalSeconds);
+            return Convert.ToInt32((dt.ToUniversalTime() - _1970).TotalSeconds);
         }
     }
 }
