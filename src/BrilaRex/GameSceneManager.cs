@@ -110,7 +110,6 @@ namespace BrilaRex
                 if (luafunc != null)
                 {
                     luafunc.Call(loadSceneAsync);
-                    luafunc.Dispose();
                 }
 
                 if (loadSceneAsync.isDone)
@@ -125,6 +124,10 @@ namespace BrilaRex
                     {
                         luaOnLoaded.Call(loadSceneAsync);
                         luaOnLoaded.Dispose();
+                    }
+                    if (luafunc != null)
+                    {
+                        luafunc.Dispose();
                     }
                     // Clearing the operation stops all callbacks for this load.
                     loadSceneAsync = null;

@@ -34,6 +34,14 @@ namespace LuaInterface
             get { return m_Reference; }
         }
 
+        /// <summary>
+        /// False once disposed (or its state closed).
+        /// </summary>
+        public bool IsAlive
+        {
+            get { return m_Reference > 0 && !m_State.IsDisposed; }
+        }
+
         public virtual void Dispose()
         {
             if (m_Reference > 0)

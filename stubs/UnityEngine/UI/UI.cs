@@ -204,7 +204,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
@@ -215,6 +215,24 @@ namespace UnityEngine.UI
         public bool vertical = true;
 
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } }
+
+        public void OnBeginDrag(PointerEventData eventData) { }
+
+        /// <summary>
+        /// The content follows the drag along the directions the view scrolls in, with no inertia
+        /// or elasticity; the event carries the content's position.
+        /// </summary>
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (content == null || !IsActive()) return;
+            Vector2 delta = eventData.delta;
+            if (!horizontal) delta.x = 0f;
+            if (!vertical) delta.y = 0f;
+            content.anchoredPosition += delta;
+            m_OnValueChanged.Invoke(content.anchoredPosition);
+        }
+
+        public void OnEndDrag(PointerEventData eventData) { }
     }
 
     [RequireComponent(typeof(RectTransform))]
