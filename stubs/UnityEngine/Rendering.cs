@@ -34,7 +34,7 @@ namespace UnityEngine
 
         public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
 
-        public float scaleFactor { get { return 1f; } }
+        public float scaleFactor { get; set; } = 1f;
     }
 
     public class Renderer : Component

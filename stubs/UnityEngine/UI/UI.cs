@@ -14,6 +14,14 @@ namespace UnityEngine.UI
         protected Material m_Material;
         [SerializeField]
         bool m_RaycastTarget = true;
+        [SerializeField]
+        Color m_Color = Color.white;
+
+        public virtual Color color
+        {
+            get { return m_Color; }
+            set { m_Color = value; }
+        }
 
         public virtual Material material
         {
