@@ -63,3 +63,4 @@ function Probe.ClearKeepInit(pool, keepActive)
 end
 require "Pay"
 require "Components"
+require "UI"
