@@ -1,12 +1,13 @@
 // The host example: it does the engine's part and no more. It builds the scene's objects that
-// the game looks up by name or tag, runs frames until Application.Quit, and takes the player's
-// input as lines on standard input.
+// the game looks up by name or tag, runs frames until Application.Quit, shows the screen's texts
+// on the console and takes the player's input as lines on standard input.
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using BrilaRex;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 public static class Host
 {
@@ -37,6 +38,7 @@ public static class Host
         gameManager.AddComponent<GooglePayFunc>();
         GameObject host = new GameObject("[Host]");
         host.AddComponent<HostInput>();
+        host.AddComponent<HostScreen>();
         UnityEngine.Object.DontDestroyOnLoad(host);
         return gameManager;
     }
@@ -119,5 +121,40 @@ public class HostInput : MonoBehaviour
         ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
         ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
         ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
+    }
+}
+
+/// <summary>
+/// The screen on the console: after each frame, the texts under UI Root that became visible or
+/// changed, a button's text with the button's name (what "click NAME" takes).
+/// </summary>
+public class HostScreen : MonoBehaviour
+{
+    readonly Dictionary<Text, string> m_Shown = new Dictionary<Text, string>();
+
+    void LateUpdate()
+    {
+        GameObject root = GameObject.Find("UI Root");
+        var visible = new List<Text>(root != null ? root.GetComponentsInChildren<Text>() : new Text[0]);
+        foreach (Text text in new List<Text>(m_Shown.Keys))
+        {
+            if (!visible.Contains(text)) m_Shown.Remove(text);
+        }
+        foreach (Text text in visible)
+        {
+            string shown;
+            if (m_Shown.TryGetValue(text, out shown) && shown == text.text) continue;
+            m_Shown[text] = text.text;
+            if (text.text.Length == 0) continue;
+            Transform parent = text.transform.parent;
+            if (parent != null && parent.GetComponent<Button>() != null)
+            {
+                Console.WriteLine("[screen] button " + parent.name + ": " + text.text);
+            }
+            else
+            {
+                Console.WriteLine("[screen] " + text.name + ": " + text.text);
+            }
+        }
     }
 }

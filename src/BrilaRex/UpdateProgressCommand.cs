@@ -10,11 +10,19 @@ namespace BrilaRex
         public UpdateProgressCommand(){ }
         
         /// <summary>
-        /// Has an empty body, so "UpdateProgress" messages do nothing here.
+        /// Hands the progress on to the first page: a fraction with the "cur/total" text as its
+        /// type (UpdateThreadEvent), or the text alone (UpdateManager).
         /// </summary>
         public void Execute(IMessage message)
         {
-
+            if (message.Body is float)
+            {
+                FirstPage.Instance.SetLoadingProgress(message.Type, (float)message.Body);
+            }
+            else
+            {
+                FirstPage.Instance.SetLoadingProgress(message.Body as string, -1f);
+            }
         }
     }
 }

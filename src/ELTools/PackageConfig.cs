@@ -33,7 +33,7 @@ namespace ELTools
         public const string BundleListName = "BundleList.csv";
         public const string Version = "Version:";
         //服务器参数配置
-        public const string ServerConfigURL = "http://update-server.example/dow/Update/ServerConfig/ServerConfig.conf";
+        public static string ServerConfigURL { get { return AppConst.ServerUrl + "/dow/Update/ServerConfig/ServerConfig.conf"; } }
 
         //本地版本key
         public const string LocalVersionKey = "LOCAL_VERSION_KEY";
@@ -50,7 +50,7 @@ namespace ELTools
         {
             get
             {
-                return BrilaRex.AppConst.UpdateUrl + "/Android/";
+                return BrilaRex.AppConst.UpdateUrl + "Android/";
             }
 
         }

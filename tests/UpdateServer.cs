@@ -1,0 +1,76 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+
+/// <summary>
+/// The update server for a test: python's http.server on a free port, serving its own copy of
+/// example/server, with GAME_SERVER_URL pointing at it.
+/// </summary>
+public sealed class UpdateServer : IDisposable
+{
+    readonly Process m_Process;
+    public readonly string Folder = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
+
+    public UpdateServer()
+    {
+        Copy(Path.Combine(World.Repo, "example/server"), Folder);
+        m_Process = Process.Start(new ProcessStartInfo("python3", "-u -m http.server 0 --bind 127.0.0.1 --directory " + Folder)
+        {
+            UseShellExecute = false,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true
+        });
+        m_Process.BeginErrorReadLine();
+        string port = Regex.Match(m_Process.StandardOutput.ReadLine(), @"port (\d+)").Groups[1].Value;
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
+    }
+
+    /// <summary>
+    /// Points GAME_SERVER_URL at a port nothing listens on.
+    /// </summary>
+    public static void Down()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
+    }
+
+    /// <summary>
+    /// A served file of the update folder, e.g. "Lua/Main.lua".
+    /// </summary>
+    public string File(string path)
+    {
+        return Path.Combine(Folder, "dow/Update/Android", path);
+    }
+
+    /// <summary>
+    /// Writes a served file and its line of the file list.
+    /// </summary>
+    public void Change(string path, string content)
+    {
+        System.IO.File.WriteAllText(File(path), content);
+        string line = path + "|" + BrilaRex.Util.md5file(File(path)) + "|" + new FileInfo(File(path)).Length;
+        var lines = System.IO.File.ReadAllLines(File("files.txt")).Where(l => !l.StartsWith(path + "|")).ToList();
+        lines.Add(line);
+        System.IO.File.WriteAllLines(File("files.txt"), lines);
+    }
+
+    static void Copy(string from, string to)
+    {
+        Directory.CreateDirectory(to);
+        foreach (string file in Directory.GetFiles(from)) System.IO.File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+        foreach (string dir in Directory.GetDirectories(from)) Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+    }
+
+    public void Dispose()
+    {
+        m_Process.Kill();
+        m_Process.Dispose();
+    }
+}
