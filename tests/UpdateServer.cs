@@ -52,13 +52,15 @@ public sealed class UpdateServer : IDisposable
     /// <summary>
     /// Writes a served file and its line of the file list.
     /// </summary>
-    public void Change(string path, string content)
+    public void Change(string path, string content, string list = "files.txt")
     {
+        Directory.CreateDirectory(Path.GetDirectoryName(File(path)));
         System.IO.File.WriteAllText(File(path), content);
+        if (!System.IO.File.Exists(File(list))) System.IO.File.WriteAllText(File(list), "");
         string line = path + "|" + BrilaRex.Util.md5file(File(path)) + "|" + new FileInfo(File(path)).Length;
-        var lines = System.IO.File.ReadAllLines(File("files.txt")).Where(l => !l.StartsWith(path + "|")).ToList();
+        var lines = System.IO.File.ReadAllLines(File(list)).Where(l => !l.StartsWith(path + "|")).ToList();
         lines.Add(line);
-        System.IO.File.WriteAllLines(File("files.txt"), lines);
+        System.IO.File.WriteAllLines(File(list), lines);
     }
 
     static void Copy(string from, string to)

@@ -23,12 +23,12 @@ namespace BrilaRex
         private Button m_confirm;
         private Button m_cancel;
 
-        // Progress can come from the download thread, so it is kept here and shown on the next
-        // frame.
-        private readonly object m_lockObj = new object();
-        private bool m_progressChanged;
-        private string m_progressText;
-        private float m_progress;
+        // Progress can come from the download thread, so it is kept here and shown by the page on
+        // its next frame.
+        private static readonly object s_lockObj = new object();
+        private static bool s_progressChanged;
+        private static string s_progressText;
+        private static float s_progress;
 
         public static FirstPage Instance
         {
@@ -99,29 +99,29 @@ namespace BrilaRex
         }
 
         /// <summary>
-        /// Shows the loading view with the text and the fraction done; a fraction below 0 keeps
-        /// the bar as it is.
+        /// The text and the fraction done for the loading view; a fraction below 0 keeps the bar
+        /// as it is.
         /// </summary>
-        public void SetLoadingProgress(string text, float progress)
+        public static void SetLoadingProgress(string text, float progress)
         {
-            lock (m_lockObj)
+            lock (s_lockObj)
             {
-                m_progressText = text;
-                m_progress = progress;
-                m_progressChanged = true;
+                s_progressText = text;
+                s_progress = progress;
+                s_progressChanged = true;
             }
         }
 
         void Update()
         {
-            lock (m_lockObj)
+            lock (s_lockObj)
             {
-                if (!m_progressChanged) return;
-                m_progressChanged = false;
-                m_loadingText.text = m_progressText;
-                if (m_progress >= 0)
+                if (!s_progressChanged) return;
+                s_progressChanged = false;
+                m_loadingText.text = s_progressText;
+                if (s_progress >= 0)
                 {
-                    m_loadingView.UpdatePersent(m_progress);
+                    m_loadingView.UpdatePersent(s_progress);
                 }
                 ShowLoading();
             }

@@ -12,7 +12,8 @@ namespace BrilaRex {
         public void Execute(IMessage message) {
             // Casts the body without a check; a body of another type throws InvalidCastException.
             InitExtractMessage msg = (InitExtractMessage)message.Body;
-            FirstPage.Instance.SetLoadingProgress(msg.text, msg.fullSize > 0 ? (float)msg.curSize / msg.fullSize : 0f);
+            FirstPage.Instance.ShowLoading();
+            FirstPage.SetLoadingProgress(msg.text, msg.fullSize > 0 ? (float)msg.curSize / msg.fullSize : 0f);
         }
     }
     /// <summary>

@@ -268,6 +268,7 @@ namespace BrilaRex {
 				
 		private void BeginDownload(string urlfile, string file) {     
 			object[] param = new object[] { urlfile, file};
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			
 			AbstractThreadEvent ev=new UpdateThreadEvent(this.curLoadSize,this.downsize,OnThreadCompleted);
 			ev.Key="UpdateDownload";

@@ -11,17 +11,18 @@ namespace BrilaRex
         
         /// <summary>
         /// Hands the progress on to the first page: a fraction with the "cur/total" text as its
-        /// type (UpdateThreadEvent), or the text alone (UpdateManager).
+        /// type (UpdateThreadEvent), or the text alone (UpdateManager). It comes from the download
+        /// thread, so the page shows it on its next frame.
         /// </summary>
         public void Execute(IMessage message)
         {
             if (message.Body is float)
             {
-                FirstPage.Instance.SetLoadingProgress(message.Type, (float)message.Body);
+                FirstPage.SetLoadingProgress(message.Type, (float)message.Body);
             }
             else
             {
-                FirstPage.Instance.SetLoadingProgress(message.Body as string, -1f);
+                FirstPage.SetLoadingProgress(message.Body as string, -1f);
             }
         }
     }
