@@ -62,3 +62,4 @@ function Probe.ClearKeepInit(pool, keepActive)
     return pool.ActivatedCount, pool.NotActiveCount
 end
 require "Update"
+require "Assets"
