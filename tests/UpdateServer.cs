@@ -74,5 +74,6 @@ public sealed class UpdateServer : IDisposable
     {
         m_Process.Kill();
         m_Process.Dispose();
+        Directory.Delete(Folder, true);
     }
 }
