@@ -64,3 +64,5 @@ end
 require "Pay"
 require "Components"
 require "UI"
+require "Update"
+require "Assets"
