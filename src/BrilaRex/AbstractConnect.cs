@@ -80,7 +80,6 @@ namespace BrilaRex {
 				return;
 			}
 			connecting=false;
-			Close();
 			short code=(dis==DisType.Exception?ConnectStateCode.Exception:ConnectStateCode.Disconnect);
 			
 			ByteBuffer buffer = new ByteBuffer ();
@@ -90,6 +89,8 @@ namespace BrilaRex {
 			AddConnectState (code, buffer);
 			
 			Debug.LogError("Connection was closed by the server:>" + msg + " Distype:>" + dis);
+			// Last, since UDTLHClient's Close aborts the receive thread this may run on.
+			Close();
 
 		
 		}

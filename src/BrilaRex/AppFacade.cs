@@ -105,7 +105,7 @@ namespace BrilaRex
                 m_managers.TryGetValue(typeName, out manager);
             }
             UnityEngine.Object unityObject = manager as UnityEngine.Object;
-            if (manager == null || (unityObject != null && unityObject == null) || !(manager is T))
+            if (manager == null || ((object)unityObject != null && unityObject == null) || !(manager is T))
             {
                 return default(T);
             }

@@ -38,6 +38,15 @@ namespace BrilaRex
             return result;
         }
 
+        /// <summary>
+        /// Lua's tick, as ToLua's looper gives it: the global Update each frame when Lua defines
+        /// one, so Lua can pump its connections' DispatcherMSGEvent.
+        /// </summary>
+        void Update()
+        {
+            CallFunction("Update");
+        }
+
         public void LuaGC()
         {
             if (lua != null) lua.DoString("collectgarbage()");

@@ -35,7 +35,7 @@ namespace BrilaRex
 
 
         /// <summary>
-        /// One writer is reused to build every outgoing packet, and Close returns it to the pool.
+        /// One writer is reused to build every outgoing packet, by every client, so Close keeps it.
         /// </summary>
         private static DefaultNetWriter sendWriter = DefaultNetPool.Instance.WriterPool.Get<DefaultNetWriter>();
 
@@ -73,6 +73,7 @@ namespace BrilaRex
             try
             {
                 client.Connect(iep);
+                connecting = true;
                 mThread = new Thread(RevMessageThread);
                 mThread.Start();
                 var buf = new ByteBuffer();
@@ -165,15 +166,21 @@ namespace BrilaRex
                 SRevCIndex = SerRevIndex;
             }
             var reader = iReader.ReadBytesAll();
-            AddMessage(CliIndex, type, new ByteBuffer(reader));
-
-            if (CliIndex > CRevSIndex)
+            // Queued and acknowledged under one lock, so dispatch cannot take the index between.
+            lock (m_lockObject_Read)
             {
-                foreach (int i in messageSendQueue.Keys)
+                AddMessage(CliIndex, type, new ByteBuffer(reader));
+
+                if (CliIndex > CRevSIndex)
                 {
-                    if (i == CRevSIndex+1)
+                    // The acknowledgement runs over the server indexes received in a row; the read
+                    // queue is sorted, so one pass covers a run.
+                    foreach (int i in messageReadQueue.Keys)
                     {
-                        CRevSIndex = i;
+                        if (i == CRevSIndex+1)
+                        {
+                            CRevSIndex = i;
+                        }
                     }
                 }
             }
@@ -193,7 +200,7 @@ namespace BrilaRex
         {
             lock (m_lockObject_Read)
             {
-                if (revIndex < revIndexToTop)
+                if (revIndex <= revIndexToTop)
                 {
                     return;
                 }
@@ -210,14 +217,18 @@ namespace BrilaRex
 
         public override void Close()
         {
-            DefaultNetPool.Instance.WriterPool.Remove<DefaultNetWriter>(sendWriter);
+            // A close asked for is not reported: the aborted receive thread finds it not connecting.
+            connecting = false;
             if (mThread != null)
             {
                 if (mThread.IsAlive)
                 {
-                    mThread.Interrupt();
-                    mThread.Abort();
+                    // Let go first: when the receive thread closes itself, its abort ends this
+                    // call, and a second abort from a later Close would crash Mono.
+                    Thread thread = mThread;
                     mThread = null;
+                    thread.Interrupt();
+                    thread.Abort();
                 }
             }
             if (client != null)
@@ -259,6 +270,7 @@ namespace BrilaRex
                 }
                 foreach (int key in sendRemoveList)
                 {
+                    DefaultNetPool.Instance.WriterPool.Remove<DefaultNetWriter>(messageSendQueue[key]);
                     messageSendQueue.Remove(key);
                 }
                 sendRemoveList.Clear();
@@ -270,7 +282,6 @@ namespace BrilaRex
                         sendWriter.writer.Write(item.ReadBytesAll());
                         var packetTmp = sendWriter.ReadBytesAll();
                         client.Send(packetTmp, packetTmp.Length);
-                        DefaultNetPool.Instance.WriterPool.Remove<DefaultNetWriter>(item);
                     }
                 }
                 else

@@ -61,3 +61,4 @@ function Probe.ClearKeepInit(pool, keepActive)
     pool:ClearKeepInit(keepActive)
     return pool.ActivatedCount, pool.NotActiveCount
 end
+require "Net"

@@ -11,6 +11,9 @@ Network = {}
 
 function Network.OnConnect(name)
     print("Network.OnConnect", name)
+    if name == socket.Name then
+        socket:SendMessage(0x601, "hello from Lua", true)
+    end
 end
 
 function Network.OnException(name)
@@ -76,6 +79,18 @@ function PayFailTip()
     print("PayFailTip")
 end
 
+-- A connection to the game server's TCP stand-in (example/run.sh starts it on
+-- SOCKET_SERVER_PORT, 8766 by default); Update pumps what it received, each frame.
 function Main()
     print("Lua Main: started")
+    socket = BrilaRex.SocketClient.New()
+    socket.Name = "socket-game"
+    socket:SetAddress("127.0.0.1", tonumber(os.getenv("SOCKET_SERVER_PORT") or "8766"))
+    socket:SendConnect()
+end
+
+function Update()
+    if socket then
+        socket:DispatcherMSGEvent()
+    end
 end
