@@ -52,9 +52,9 @@ public static class NetWorld
     /// <summary>
     /// The content of the last buffer Network.OnSocket got.
     /// </summary>
-    public static string Buffer()
+    public static byte[] Buffer()
     {
-        return Encoding.UTF8.GetString(((ByteBuffer)Util.CallMethod("Net", "Buffer")[0]).GetBytes());
+        return ((ByteBuffer)Util.CallMethod("Net", "Buffer")[0]).GetBytes();
     }
 
     public static bool Pump(AbstractConnect client, Func<bool> until)
@@ -97,7 +97,7 @@ public class UdtlhTests
         Assert.Equal(1, NetWorld.SendQueue.Count);
         Assert.True(NetWorld.Pump(client, () => NetWorld.SendQueue.Count == 0));
         Assert.Equal("socket 1537", NetWorld.Collect(e => e != "", client));
-        Assert.Equal("hello", NetWorld.Buffer());
+        Assert.Equal("hello", Encoding.UTF8.GetString(NetWorld.Buffer()));
 
         // The server's goodbye is an empty datagram: the disconnect state, to NetworkManager.
         server.Stop();
@@ -169,7 +169,7 @@ public class SocketClientTests
         Util.CallMethod("Net", "Send", 0x601, "hello", true);
         // The reply clears the wait before the message goes to Lua.
         Assert.Equal("show;hide;socket 1537", NetWorld.Collect(e => e.Contains("socket")));
-        Assert.Equal("hello", NetWorld.Buffer());
+        Assert.Equal("hello", Encoding.UTF8.GetString(NetWorld.Buffer()));
         Assert.Equal(1, NetWorld.Get(typeof(GameManager), LuaHelper.GetGameManager(), "m_pingTimes"));
 
         // A close asked for reports nothing.
