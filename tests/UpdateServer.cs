@@ -18,6 +18,9 @@ public sealed class UpdateServer : IDisposable
     public UpdateServer()
     {
         Copy(Path.Combine(World.Repo, "example/server"), Folder);
+        // The example's Lua main connects a socket to the game server; its failing connection
+        // would be reported to the tests that follow.
+        Change("Lua/Main.lua", "function Main() end\n");
         m_Process = Process.Start(new ProcessStartInfo("python3", "-u -m http.server 0 --bind 127.0.0.1 --directory " + Folder)
         {
             UseShellExecute = false,
@@ -58,8 +61,10 @@ public sealed class UpdateServer : IDisposable
         System.IO.File.WriteAllText(File(path), content);
         if (!System.IO.File.Exists(File(list))) System.IO.File.WriteAllText(File(list), "");
         string line = path + "|" + BrilaRex.Util.md5file(File(path)) + "|" + new FileInfo(File(path)).Length;
-        var lines = System.IO.File.ReadAllLines(File(list)).Where(l => !l.StartsWith(path + "|")).ToList();
-        lines.Add(line);
+        var lines = System.IO.File.ReadAllLines(File(list)).ToList();
+        int at = lines.FindIndex(l => l.StartsWith(path + "|"));
+        if (at >= 0) lines[at] = line;
+        else lines.Add(line);
         System.IO.File.WriteAllLines(File(list), lines);
     }
 
