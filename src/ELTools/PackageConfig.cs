@@ -50,7 +50,7 @@ namespace ELTools
         {
             get
             {
-                return BrilaRex.AppConst.UpdateUrl + "Android/";
+                return BrilaRex.AppConst.UpdateUrl + "/Android/";
             }
 
         }
