@@ -92,11 +92,16 @@ namespace BrilaRex
             }
         }
 
+        void DestroyActive()
+        {
+            foreach (object obj in activeItems) DestroyItem(obj);
+            activeItems.Clear();
+        }
+
         public void ClearAll()
         {
             ClearKeepActive();
-            foreach (object obj in activeItems) DestroyItem(obj);
-            activeItems.Clear();
+            DestroyActive();
         }
 
         /// <summary>
@@ -114,9 +119,7 @@ namespace BrilaRex
         public void ClearKeepInit(bool keepActive = false)
         {
             DestroyIdle(initSize);
-            if (keepActive) return;
-            foreach (object obj in activeItems) DestroyItem(obj);
-            activeItems.Clear();
+            if (!keepActive) DestroyActive();
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using BrilaRex.Extension.DateTimeExtension;
 using UnityEngine;
 
 namespace BrilaRex
@@ -40,7 +41,7 @@ namespace BrilaRex
         public static string configFiles = "configfiles.txt";
 
         // Seconds since 1970 when the game started.
-        public static string StartStamp = ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString();
+        public static string StartStamp = DateTime.UtcNow.ToTimeStamp().ToString();
         public static string UID = "0";
         public static string Contry = string.Empty;
         public static string Language = string.Empty;

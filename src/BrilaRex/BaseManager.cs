@@ -3,87 +3,38 @@ using UnityEngine;
 namespace BrilaRex
 {
     /// <summary>
-    /// Base of the managers: the facade and the other managers, looked up on first use.
+    /// Base of the managers: the facade and the other managers it holds.
     /// </summary>
     public class BaseManager : MonoBehaviour
     {
-        private AppFacade m_Facade;
-        private LuaManager m_LuaMgr;
-        private ResourceManager m_ResMgr;
-        private NetworkManager m_NetMgr;
-        private ThreadManager m_ThreadMgr;
-        private UpdateManager m_UpdateMgr;
-
         protected AppFacade facade
         {
-            get
-            {
-                if (m_Facade == null)
-                {
-                    m_Facade = AppFacade.Instance;
-                }
-                return m_Facade;
-            }
+            get { return AppFacade.Instance; }
         }
 
         protected LuaManager LuaManager
         {
-            get
-            {
-                if (m_LuaMgr == null)
-                {
-                    m_LuaMgr = facade.GetManager<LuaManager>("LuaManager");
-                }
-                return m_LuaMgr;
-            }
+            get { return facade.GetManager<LuaManager>("LuaManager"); }
         }
 
         protected ResourceManager ResManager
         {
-            get
-            {
-                if (m_ResMgr == null)
-                {
-                    m_ResMgr = facade.GetManager<ResourceManager>("ResourceManager");
-                }
-                return m_ResMgr;
-            }
+            get { return facade.GetManager<ResourceManager>("ResourceManager"); }
         }
 
         protected NetworkManager NetManager
         {
-            get
-            {
-                if (m_NetMgr == null)
-                {
-                    m_NetMgr = facade.GetManager<NetworkManager>("NetworkManager");
-                }
-                return m_NetMgr;
-            }
+            get { return facade.GetManager<NetworkManager>("NetworkManager"); }
         }
 
         protected ThreadManager ThreadManager
         {
-            get
-            {
-                if (m_ThreadMgr == null)
-                {
-                    m_ThreadMgr = facade.GetManager<ThreadManager>("ThreadManager");
-                }
-                return m_ThreadMgr;
-            }
+            get { return facade.GetManager<ThreadManager>("ThreadManager"); }
         }
 
         protected UpdateManager UpdateManager
         {
-            get
-            {
-                if (m_UpdateMgr == null)
-                {
-                    m_UpdateMgr = facade.GetManager<UpdateManager>("UpdateManager");
-                }
-                return m_UpdateMgr;
-            }
+            get { return facade.GetManager<UpdateManager>("UpdateManager"); }
         }
     }
 }

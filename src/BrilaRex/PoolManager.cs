@@ -72,8 +72,7 @@ namespace BrilaRex
 
         public void ClearAll()
         {
-            foreach (GameObjectPool pool in m_pools.Values) pool.ClearAll();
-            m_objectPool.ClearAll();
+            ClearAll(null);
         }
 
         public void ClearAll(string exceptPoolName)
