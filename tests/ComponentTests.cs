@@ -231,8 +231,9 @@ public class ComponentTests
             Thread.Sleep(150);
             EngineLoop.Frame();
             double a = Math.Sin(Time.time * Math.PI) * 30 * Mathf.Deg2Rad;
-            Assert.Equal(-Math.Sin(a), body.up.x, 4);
-            Assert.Equal(Math.Cos(a), body.up.y, 4);
+            Vector3 up = body.rotation * Vector3.up;
+            Assert.Equal(-Math.Sin(a), up.x, 4);
+            Assert.Equal(Math.Cos(a), up.y, 4);
         }
     }
 

@@ -320,21 +320,6 @@ return {
             }
         }
 
-        public LuaTable GetTable(string name)
-        {
-            Lua lua = Enter();
-            int top = lua.GetTop();
-            try
-            {
-                Find(lua, name);
-                return lua.Type(-1) == LuaType.Table ? new LuaTable(this, lua.Ref(LuaRegistry.Index)) : null;
-            }
-            finally
-            {
-                RestoreTop(lua, top);
-            }
-        }
-
         public void Dispose()
         {
             if (m_Lua == null)

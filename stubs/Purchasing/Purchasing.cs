@@ -227,20 +227,10 @@ namespace UnityEngine.Purchasing
 
         private class ExtensionProvider : IExtensionProvider
         {
+            // Neither the Apple nor the Unity Channel store is this Android player's.
             public T GetExtension<T>()
             {
-                if (typeof(T) == typeof(IAppleExtensions))
-                    return (T)(object)new AppleExtensions();
                 return default(T);
-            }
-        }
-
-        private class AppleExtensions : IAppleExtensions
-        {
-            public void RestoreTransactions(Action<bool> callback)
-            {
-                // Nothing was bought, so there is nothing to restore.
-                callback(false);
             }
         }
     }

@@ -11,17 +11,7 @@ namespace UnityEngine
 
         public Transform transform { get { return m_GameObject.transform; } }
 
-        public string tag
-        {
-            get { return m_GameObject.tag; }
-            set { m_GameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag) { return m_GameObject.tag == tag; }
-
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 
         public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 

@@ -331,7 +331,7 @@ namespace UnityEngine
                 }
                 object y = e.Current;
                 IEnumerator nested = y as IEnumerator;
-                if (nested != null && !(y is WWW))
+                if (nested != null)
                 {
                     co.m_Stack.Push(nested);
                     continue;

@@ -60,8 +60,6 @@ namespace UnityEngine
             EngineLoop.ActiveChanged(before);
         }
 
-        public bool CompareTag(string tag) { return this.tag == tag; }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -184,24 +182,10 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The first active object in the scene with this name; a name with '/' is a path from a
-        /// root object.
+        /// The first active object in the scene with this name.
         /// </summary>
         public static GameObject Find(string name)
         {
-            if (name.Contains("/"))
-            {
-                string[] parts = name.Trim('/').Split(new[] { '/' }, 2);
-                foreach (GameObject go in EngineLoop.SceneObjects())
-                {
-                    if (go.transform.parent == null && go.name == parts[0] && go.activeInHierarchy)
-                    {
-                        Transform t = go.transform.Find(parts[1]);
-                        if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                    }
-                }
-                return null;
-            }
             foreach (GameObject go in EngineLoop.SceneObjects())
             {
                 if (go.name == name && go.activeInHierarchy) return go;

@@ -52,7 +52,7 @@ namespace UnityEngine
         public override bool Equals(object other)
         {
             Object o = other as Object;
-            if (o == null && other != null) return false;
+            if (o == null && other != null && !(other is Object)) return false;
             return this == o;
         }
 
@@ -71,31 +71,15 @@ namespace UnityEngine
             return (T)Instantiate((Object)original);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            T clone = Instantiate(original);
-            GameObject go = clone as GameObject;
-            Component c = clone as Component;
-            Transform t = go != null ? go.transform : (c != null ? c.transform : null);
-            if (t != null) t.SetParent(parent, false);
-            return clone;
-        }
-
         /// <summary>
-        /// Clones a GameObject with its children and components (or the GameObject of a
-        /// component, answering the clone's component); other objects are copied field by field.
+        /// Clones a GameObject with its children and components, or the GameObject of a component,
+        /// answering the clone's component.
         /// </summary>
         public static Object Instantiate(Object original)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject go = original as GameObject;
             Component comp = original as Component;
-            if (go == null && comp == null)
-            {
-                Object copy = (Object)original.MemberwiseClone();
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
             GameObject source = go ?? comp.gameObject;
             var map = new Dictionary<Object, Object>();
             GameObject clone = CloneTree(source, map);

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Transform and RectTransform: the hierarchy with real position,
 // rotation and scale, and the rectangle geometry of UI objects.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,7 +11,7 @@ namespace UnityEngine
         Self = 1
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_Parent;
         internal readonly List<Transform> m_Children = new List<Transform>();
@@ -41,8 +40,6 @@ namespace UnityEngine
         public int childCount { get { return m_Children.Count; } }
 
         public Transform GetChild(int index) { return m_Children[index]; }
-
-        public IEnumerator GetEnumerator() { return new List<Transform>(m_Children).GetEnumerator(); }
 
         public void SetParent(Transform parent) { SetParent(parent, true); }
 
@@ -111,10 +108,6 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null) return;
@@ -159,16 +152,7 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value.x, value.y, value.z); }
         }
 
-        public Vector3 lossyScale
-        {
-            get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
-        }
-
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-
-        public Vector3 right { get { return rotation * Vector3.right; } }
-
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 point)
         {
@@ -186,8 +170,6 @@ namespace UnityEngine
         static float Divide(float a, float b) { return b == 0f ? 0f : a / b; }
 
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 
         public void Translate(Vector3 translation, Space relativeTo)
         {
@@ -345,9 +327,7 @@ namespace UnityEngine
         /// </summary>
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
-            Vector3 local = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, 0f));
-            Rect r = rect.rect;
-            return local.x >= r.x && local.x <= r.x + r.width && local.y >= r.y && local.y <= r.y + r.height;
+            return rect.rect.Contains(rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, 0f)));
         }
     }
 }
