@@ -65,6 +65,16 @@ public class LuaTests
         Assert.Null(Util.CallMethod(null, 1));
     }
 
+    [Fact]
+    public void AnotherStartClosesTheStateBefore()
+    {
+        LuaManager lua = LuaWorld.Start();
+        LuaTable table = (LuaTable)Util.CallMethod("Probe", "MakeTable")[0];
+        lua.InitStart();
+        Assert.False(table.IsAlive);
+        Assert.Equal(true, Util.CallMethod("Probe", "Started")[0]);
+    }
+
     static object[] Normalize(object[] values)
     {
         return new object[] { values[0], Convert.ToDouble(values[1]), Convert.ToInt32(values[2]) };

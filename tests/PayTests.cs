@@ -25,7 +25,7 @@ public class PayTests
         GameObject.FindGameObjectWithTag("GameManager").AddComponent<GooglePayFunc>();
     }
 
-    static string Log(Action action)
+    internal static string Log(Action action)
     {
         TextWriter console = Console.Out;
         StringWriter log = new StringWriter();

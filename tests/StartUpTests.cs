@@ -50,7 +50,18 @@ public class StartUpTests
 
         Assert.Null(gm.GetComponent<LuaManager>());
         Assert.Null(gm.GetComponent<GameManager>());
-        Assert.Null(AppFacade.Instance.GetManager<GameManager>("GameManager"));
+    }
+
+    [Fact]
+    public void DestroyedManagersStillReachEachOtherInTheirOnDestroy()
+    {
+        World.Reset();
+        GameObject gm = Host.BuildScene();
+        World.Frames(1);
+        UnityEngine.Debug.logger.logEnabled = true;
+        string log = PayTests.Log(() => { Object.Destroy(gm); World.Frames(1); });
+        Assert.Contains("Unload connections:>", log);
+        Assert.DoesNotContain("Exception", log);
     }
 }
 

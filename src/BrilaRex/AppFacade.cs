@@ -95,7 +95,8 @@ namespace BrilaRex
         }
 
         /// <summary>
-        /// Null for a manager not added, or destroyed since.
+        /// Null for a manager not added. A destroyed manager is still handed back, as Unity keeps
+        /// the C# object, so the managers' OnDestroy can reach each other at quit.
         /// </summary>
         public T GetManager<T>(string typeName)
         {
@@ -104,8 +105,7 @@ namespace BrilaRex
             {
                 m_managers.TryGetValue(typeName, out manager);
             }
-            UnityEngine.Object unityObject = manager as UnityEngine.Object;
-            if (manager == null || (!ReferenceEquals(unityObject, null) && unityObject == null) || !(manager is T))
+            if (!(manager is T))
             {
                 return default(T);
             }

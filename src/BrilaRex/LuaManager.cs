@@ -12,10 +12,11 @@ namespace BrilaRex
 
         /// <summary>
         /// Creates the state, binds the wraps, runs Main.lua from the downloaded Lua folder and
-        /// calls its Main.
+        /// calls its Main. A state started before is closed first.
         /// </summary>
         public void InitStart()
         {
+            Close();
             lua = new LuaState();
             lua.AddSearchPath(Util.DataPath + ELTools.PackageConfig.LuaTempPath);
             lua.Start();

@@ -392,6 +392,11 @@ namespace UnityEngine
                 foreach (var state in tree)
                 {
                     foreach (Component comp in state.Key.m_Components.ToArray()) FinishDestroy(comp);
+                }
+                // Marked only now: in OnDestroy the other components are still there, as in Unity.
+                foreach (var state in tree)
+                {
+                    foreach (Component comp in state.Key.m_Components) comp.m_Destroyed = true;
                     state.Key.m_Destroyed = true;
                     s_Objects.Remove(state.Key);
                 }
@@ -401,6 +406,7 @@ namespace UnityEngine
             {
                 DisableForDestroy(c);
                 FinishDestroy(c);
+                c.m_Destroyed = true;
                 c.gameObject.m_Components.Remove(c);
             }
             else
@@ -427,7 +433,6 @@ namespace UnityEngine
                 StopCoroutines(mb);
                 s_Behaviours.Remove(mb);
             }
-            c.m_Destroyed = true;
         }
     }
 }
