@@ -26,10 +26,6 @@ public static class NetWorld
         AppFacade.Instance.AddManager<NetworkManager>("NetworkManager");
         AppFacade.Instance.AddManager<SoundManager>("SoundManager");
         AppFacade.Instance.AddManager<GameManager>("GameManager");
-        // UDTLHClient's queues and order are shared by every client: a new server starts at 1.
-        Set(typeof(UDTLHClient), null, "revIndexToTop", 0);
-        ((IDictionary)Get(typeof(UDTLHClient), null, "messageReadQueue")).Clear();
-        SendQueue.Clear();
         Events();
     }
 
@@ -99,11 +95,24 @@ public class UdtlhTests
         Assert.Equal("socket 1537", NetWorld.Collect(e => e != "", client));
         Assert.Equal("hello", Encoding.UTF8.GetString(NetWorld.Buffer()));
 
-        // The server's goodbye is an empty datagram: the disconnect state, to NetworkManager.
+        // The server's goodbye is an empty datagram: the disconnect state, to NetworkManager,
+        // and the client closed, so nothing more goes out.
         server.Stop();
-        Assert.True(NetWorld.Pump(client, () => NetWorld.Connected.Count == 0));
+        Assert.True(NetWorld.Pump(client, () => NetWorld.Connected.Count == 0 && client.client == null));
         client.Close();
         Assert.Equal("", NetWorld.Events());
+
+        // A second connection's server numbers from 1 again.
+        server = new UdtlhServer(0);
+        client = new UDTLHClient();
+        client.Name = "udt-again";
+        client.SetAddress("127.0.0.1", server.Port);
+        client.SendConnect();
+        client.SendMessage(0x601, Encoding.UTF8.GetBytes("again"));
+        Assert.Equal("socket 1537", NetWorld.Collect(e => e.Contains("socket"), client));
+        Assert.Equal("again", Encoding.UTF8.GetString(NetWorld.Buffer()));
+        client.Close();
+        server.Stop();
     }
 
     [Fact]
@@ -171,6 +180,10 @@ public class SocketClientTests
         Assert.Equal("show;hide;socket 1537", NetWorld.Collect(e => e.Contains("socket")));
         Assert.Equal("hello", Encoding.UTF8.GetString(NetWorld.Buffer()));
         Assert.Equal(1, NetWorld.Get(typeof(GameManager), LuaHelper.GetGameManager(), "m_pingTimes"));
+        // A length over 32,767 reads unsigned.
+        Util.CallMethod("Net", "Send", 0x601, new string('x', 40000), false);
+        Assert.Equal("socket 1537", NetWorld.Collect(e => e != ""));
+        Assert.Equal(40000, NetWorld.Buffer().Length);
 
         // A close asked for reports nothing.
         Util.CallMethod("Net", "Close");

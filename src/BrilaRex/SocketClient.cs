@@ -97,7 +97,7 @@ namespace BrilaRex
             memStream.Seek(0, SeekOrigin.Begin);
             while (memStream.Length - memStream.Position >= 2)
             {
-                short messageLen = IPAddress.NetworkToHostOrder(reader.ReadInt16());
+                int messageLen = (ushort)IPAddress.NetworkToHostOrder(reader.ReadInt16());
                 if (memStream.Length - memStream.Position >= messageLen)
                 {
                     var packReader = DefaultNetPool.Instance.ReaderPool.Get<DefaultNetReader>();

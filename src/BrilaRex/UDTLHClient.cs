@@ -68,6 +68,21 @@ namespace BrilaRex
 
         public override void SendConnect()
         {
+            // A new connection numbers its messages from 1 again, both ways.
+            lock (m_lockObject_Read)
+            {
+                revIndexToTop = 0;
+                messageReadQueue.Clear();
+                CRevSIndex = 0;
+            }
+            lock (m_lockObject_Send)
+            {
+                foreach (DefaultNetWriter writer in messageSendQueue.Values)
+                {
+                    DefaultNetPool.Instance.WriterPool.Remove<DefaultNetWriter>(writer);
+                }
+                messageSendQueue.Clear();
+            }
             client = null;
             client = new UdpClient();
             try
@@ -219,22 +234,29 @@ namespace BrilaRex
         {
             // A close asked for is not reported: the aborted receive thread finds it not connecting.
             connecting = false;
-            if (mThread != null)
+            // Let go first: a second abort from a later Close would crash Mono.
+            Thread thread = mThread;
+            mThread = null;
+            // The receive thread closing itself is aborted last, since its abort ends this call;
+            // any other is aborted before its client closes, so it never receives from a closed one.
+            bool self = thread == Thread.CurrentThread;
+            if (thread != null && thread.IsAlive && !self)
             {
-                if (mThread.IsAlive)
+                thread.Interrupt();
+                thread.Abort();
+            }
+            // Under the send lock, so Send finds the client open or gone.
+            lock (m_lockObject_Send)
+            {
+                if (client != null)
                 {
-                    // Let go first: when the receive thread closes itself, its abort ends this
-                    // call, and a second abort from a later Close would crash Mono.
-                    Thread thread = mThread;
-                    mThread = null;
-                    thread.Interrupt();
-                    thread.Abort();
+                    client.Close();
+                    client = null;
                 }
             }
-            if (client != null)
+            if (self)
             {
-                client.Close();
-                client = null;
+                thread.Abort();
             }
         }
 
@@ -260,6 +282,10 @@ namespace BrilaRex
         {
             lock (m_lockObject_Send)
             {
+                if (client == null)
+                {
+                    return;
+                }
                 // Removal is deferred because a Dictionary cannot be changed while it is being
                 // enumerated.
                 foreach (int key in messageSendQueue.Keys) {
