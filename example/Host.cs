@@ -19,7 +19,10 @@ public static class Host
     {
         GameObject uiRoot = new GameObject("UI Root");
         uiRoot.tag = "UIRoot";
-        uiRoot.AddComponent<RectTransform>();
+        // The engine sizes a root canvas to the screen, from the origin.
+        RectTransform uiRect = uiRoot.AddComponent<RectTransform>();
+        uiRect.pivot = Vector2.zero;
+        uiRect.sizeDelta = new Vector2(Screen.width, Screen.height);
         uiRoot.AddComponent<Canvas>();
         new GameObject("Game Root");
 

@@ -48,6 +48,27 @@ public class AssetTests
         Assert.NotSame(prefab, resources.GetAsset("ui/panel", "Panel", typeof(GameObject), this));
     }
 
+    class DestroyOnStart : MonoBehaviour
+    {
+        void Start() { Destroy(gameObject); }
+    }
+
+    [Fact]
+    public void APrefabLoaderDestroyedBeforeItsBundleArrivesHoldsNothing()
+    {
+        ResourceManager resources = Start();
+        GameObject holder = new GameObject("Holder");
+        PrefabLoader loader = holder.AddComponent<PrefabLoader>();
+        loader.BundlePath = "ui/panel";
+        loader.AssetName = "Panel";
+        holder.AddComponent<DestroyOnStart>();
+        World.Frames(2);
+
+        Object prefab = resources.GetAsset("ui/panel", "Panel", typeof(GameObject), "another requester");
+        resources.ReturnAllByRequester("another requester", true, true);
+        Assert.NotSame(prefab, resources.GetAsset("ui/panel", "Panel", typeof(GameObject), this));
+    }
+
     [Fact]
     public void SoundManagerPlaysBgmAndEffectsReusingFinishedSourcesAndKeepsTheMutes()
     {

@@ -34,8 +34,10 @@ public class ComponentTests
     public void TouchesFallThroughTheHoleThatLuaPlaces()
     {
         LuaWorld.Start();
-        RectTransform root = Rect("Canvas", null);
-        RectTransform touch = Rect("touch", root);
+        Host.BuildScene();
+        // On the program's UI Root, which spans the screen: the hole is placed from its corner.
+        RectTransform touch = Rect("touch", GameObject.Find("UI Root").transform);
+        touch.anchorMin = touch.anchorMax = Vector2.zero;
         InverseMask hole = touch.gameObject.AddComponent<InverseMask>();
         touch.gameObject.AddComponent<InverseImage>();
         RectTransform mask = Rect("mask", touch);

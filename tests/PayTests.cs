@@ -45,10 +45,11 @@ public class PayTests
     }
 
     /// <summary>
-    /// Completes the pending purchase with GAME_SERVER_URL on a local endpoint answering
-    /// `answer` (none listens when it is null); returns the path and form fields it received.
+    /// Buys the product, its payment set as paid, with GAME_SERVER_URL on a local endpoint
+    /// answering `answer` (none listens when it is null); returns the path and form fields it
+    /// received.
     /// </summary>
-    static Dictionary<string, string> Complete(string transaction, string answer)
+    static Dictionary<string, string> Buy(string product, int level, int vipLv, string transaction, string answer)
     {
         int port = FreePort();
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
@@ -77,7 +78,8 @@ public class PayTests
         string receipt = LitJson.JsonMapper.ToJson(new Dictionary<string, string> { { "Store", "GooglePlay" }, { "TransactionID", transaction }, { "Payload", payload } });
         try
         {
-            Assert.Equal(PurchaseProcessingResult.Complete, UnityPurchasing.CompletePendingPurchase(transaction, receipt));
+            UnityPurchasing.PayNextPurchase(transaction, receipt);
+            LuaHelper.BuyProduct(product, level, vipLv);
             if (serve != null) Assert.True(serve.Wait(5000));
         }
         finally
@@ -95,7 +97,7 @@ public class PayTests
     }
 
     [Fact]
-    public void InitPayBuildsTheProductsFromLuaAndBuyingWaitsForThem()
+    public void InitPayBuildsTheProductsFromLuaAndAnUnpaidPurchaseFails()
     {
         StartPay();
         string before = Log(() => LuaHelper.BuyProduct("gem_2", 1, 0));
@@ -104,11 +106,11 @@ public class PayTests
         LuaHelper.InitPay((LuaTable)Util.CallMethod("Pay", "Products")[0]);
         string unknown = Log(() => LuaHelper.BuyProduct("gem_9", 1, 0));
         Assert.Contains("Not purchasing product  id:gem_9", unknown);
-        Assert.Throws<InvalidOperationException>(() => UnityPurchasing.CompletePendingPurchase("GPA.0", "{}"));
+        string unpaid = Log(() => LuaHelper.BuyProduct("gem_2", 1, 0));
+        Assert.Contains("OnPurchaseFailed: FAIL. Product: 'gem_2', PurchaseFailureReason: PaymentDeclined", unpaid);
 
         // "38" came as a Lua string, 7.99 as a number: both are prices in HKD, sent in cents.
-        LuaHelper.BuyProduct("gem_2", 1, 0);
-        Assert.Equal("3800", Complete("GPA.2", "{\"state\":\"1\"}")["amount"]);
+        Assert.Equal("3800", Buy("gem_2", 1, 0, "GPA.2", "{\"state\":\"1\"}")["amount"]);
     }
 
     [Fact]
@@ -119,8 +121,7 @@ public class PayTests
         AppConst.UID = "4711";
         Dictionary<string, string> order = null;
 
-        LuaHelper.BuyProduct("gem_1", 12, 3);
-        string paid = Log(() => order = Complete("GPA.1", "{\"state\":\"0\"}"));
+        string paid = Log(() => order = Buy("gem_1", 12, 3, "GPA.1", "{\"state\":\"0\"}"));
         Assert.Equal("/dow/Pay/order", order["path"]);
         Assert.Equal("4711", order["uid"]);
         Assert.Equal("799", order["amount"]);
@@ -132,13 +133,11 @@ public class PayTests
         Assert.Equal("{\"orderId\":\"GPA.1\"}", order["signature_data"]);
         Assert.Contains("Adjust: trackEvent ADJUST_EVENT_TOKEN revenue 7.99 HKD", paid);
 
-        LuaHelper.BuyProduct("gem_1", 12, 3);
-        string refused = Log(() => Complete("GPA.3", "{\"state\":\"2\"}"));
+        string refused = Log(() => Buy("gem_1", 12, 3, "GPA.3", "{\"state\":\"2\"}"));
         Assert.DoesNotContain("trackEvent", refused);
         Assert.Equal(new object[] { 0, 0, 0 }, Counts());
 
-        LuaHelper.BuyProduct("gem_1", 12, 3);
-        string failed = Log(() => Complete("GPA.4", null));
+        string failed = Log(() => Buy("gem_1", 12, 3, "GPA.4", null));
         Assert.DoesNotContain("trackEvent", failed);
         Assert.Equal(new object[] { 1, 0, 0 }, Counts());
     }

@@ -106,7 +106,7 @@ namespace BrilaRex
 
         /// <summary>
         /// Loads the assets and calls back on a later frame, even when the requester is destroyed
-        /// by then.
+        /// by then; a destroyed requester holds nothing.
         /// </summary>
         public void RequestAssetsFromBundle(string abName, string[] assetNames, Type[] types, GameObject requester, Action<string, string[], Type[]> onLoaded)
         {
@@ -116,7 +116,7 @@ namespace BrilaRex
         private IEnumerator RequestAssets(string abName, string[] assetNames, Type[] types, GameObject requester, Action<string, string[], Type[]> onLoaded)
         {
             yield return null;
-            for (int i = 0; i < assetNames.Length; i++)
+            for (int i = 0; requester != null && i < assetNames.Length; i++)
             {
                 GetAsset(abName, assetNames[i], types[i], requester);
             }

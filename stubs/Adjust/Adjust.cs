@@ -1,5 +1,5 @@
-// Stands in for the Adjust SDK (com.adjust.sdk): tracked events are written to the log, and
-// there is no attribution.
+// Stands in for the Adjust SDK (com.adjust.sdk): tracked events are written to the console,
+// where they show while the game's log is off, and there is no attribution.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
@@ -45,7 +45,7 @@ namespace com.adjust.sdk
                 sb.Append(" revenue ").Append(adjustEvent.revenue.Value.ToString(CultureInfo.InvariantCulture)).Append(' ').Append(adjustEvent.currency);
             foreach (KeyValuePair<string, string> p in adjustEvent.callbackParameters)
                 sb.Append(' ').Append(p.Key).Append('=').Append(p.Value);
-            Debug.Log(sb.ToString());
+            System.Console.WriteLine(sb.ToString());
         }
 
         public static AdjustAttribution getAttribution()

@@ -1,6 +1,6 @@
 // Stands in for Unity IAP (UnityEngine.Purchasing): a store that knows the products it was
-// initialised with and answers unpaid. A purchase stays pending until a test completes it
-// with UnityPurchasing.CompletePendingPurchase.
+// initialised with and answers every purchase at once: unpaid, to OnPurchaseFailed, unless a
+// test has set the next purchase as paid with UnityPurchasing.PayNextPurchase.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,6 +42,7 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseFailureReason
     {
+        PaymentDeclined
     }
 
     public enum PurchaseProcessingResult
@@ -182,26 +183,20 @@ namespace UnityEngine.Purchasing
     public static class UnityPurchasing
     {
         private static IStoreListener s_Listener;
-        private static Product s_Pending;
+        private static string s_PaidTransactionID;
+        private static string s_PaidReceipt;
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             s_Listener = listener;
-            s_Pending = null;
             listener.OnInitialized(new StoreController(new ProductCollection(builder.m_Products)), new ExtensionProvider());
         }
 
-        // Test entry: the store reports the pending purchase as paid, with the given transaction
-        // and receipt, to the listener that initialised it.
-        public static PurchaseProcessingResult CompletePendingPurchase(string transactionID, string receipt)
+        // Test entry: the next purchase is paid, with the given transaction and receipt.
+        public static void PayNextPurchase(string transactionID, string receipt)
         {
-            if (s_Pending == null)
-                throw new InvalidOperationException("No purchase is pending.");
-            Product product = s_Pending;
-            s_Pending = null;
-            product.transactionID = transactionID;
-            product.receipt = receipt;
-            return s_Listener.ProcessPurchase(new PurchaseEventArgs(product));
+            s_PaidTransactionID = transactionID;
+            s_PaidReceipt = receipt;
         }
 
         private class StoreController : IStoreController
@@ -220,8 +215,16 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product product)
             {
-                // Unpaid: the purchase waits for CompletePendingPurchase.
-                s_Pending = product;
+                if (s_PaidTransactionID == null)
+                {
+                    s_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                    return;
+                }
+                product.transactionID = s_PaidTransactionID;
+                product.receipt = s_PaidReceipt;
+                s_PaidTransactionID = null;
+                s_PaidReceipt = null;
+                s_Listener.ProcessPurchase(new PurchaseEventArgs(product));
             }
         }
 
