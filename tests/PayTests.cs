@@ -25,16 +25,6 @@ public class PayTests
         GameObject.FindGameObjectWithTag("GameManager").AddComponent<GooglePayFunc>();
     }
 
-    internal static string Log(Action action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try { action(); }
-        finally { Console.SetOut(console); }
-        return log.ToString();
-    }
-
     static int FreePort()
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -100,13 +90,13 @@ public class PayTests
     public void InitPayBuildsTheProductsFromLuaAndAnUnpaidPurchaseFails()
     {
         StartPay();
-        string before = Log(() => LuaHelper.BuyProduct("gem_2", 1, 0));
+        string before = World.Log(() => LuaHelper.BuyProduct("gem_2", 1, 0));
         Assert.Contains("BuyProductID FAIL. Not initialized.", before);
 
         LuaHelper.InitPay((LuaTable)Util.CallMethod("Pay", "Products")[0]);
-        string unknown = Log(() => LuaHelper.BuyProduct("gem_9", 1, 0));
+        string unknown = World.Log(() => LuaHelper.BuyProduct("gem_9", 1, 0));
         Assert.Contains("Not purchasing product  id:gem_9", unknown);
-        string unpaid = Log(() => LuaHelper.BuyProduct("gem_2", 1, 0));
+        string unpaid = World.Log(() => LuaHelper.BuyProduct("gem_2", 1, 0));
         Assert.Contains("OnPurchaseFailed: FAIL. Product: 'gem_2', PurchaseFailureReason: PaymentDeclined", unpaid);
 
         // "38" came as a Lua string, 7.99 as a number: both are prices in HKD, sent in cents.
@@ -121,7 +111,7 @@ public class PayTests
         AppConst.UID = "4711";
         Dictionary<string, string> order = null;
 
-        string paid = Log(() => order = Buy("gem_1", 12, 3, "GPA.1", "{\"state\":\"0\"}"));
+        string paid = World.Log(() => order = Buy("gem_1", 12, 3, "GPA.1", "{\"state\":\"0\"}"));
         Assert.Equal("/dow/Pay/order", order["path"]);
         Assert.Equal("4711", order["uid"]);
         Assert.Equal("799", order["amount"]);
@@ -133,11 +123,11 @@ public class PayTests
         Assert.Equal("{\"orderId\":\"GPA.1\"}", order["signature_data"]);
         Assert.Contains("Adjust: trackEvent ADJUST_EVENT_TOKEN revenue 7.99 HKD", paid);
 
-        string refused = Log(() => Buy("gem_1", 12, 3, "GPA.3", "{\"state\":\"2\"}"));
+        string refused = World.Log(() => Buy("gem_1", 12, 3, "GPA.3", "{\"state\":\"2\"}"));
         Assert.DoesNotContain("trackEvent", refused);
         Assert.Equal(new object[] { 0, 0, 0 }, Counts());
 
-        string failed = Log(() => Buy("gem_1", 12, 3, "GPA.4", null));
+        string failed = World.Log(() => Buy("gem_1", 12, 3, "GPA.4", null));
         Assert.DoesNotContain("trackEvent", failed);
         Assert.Equal(new object[] { 1, 0, 0 }, Counts());
     }
@@ -168,7 +158,7 @@ public class PayTests
     public void AdjustEventsCarryRevenueOnlyWithAnAmount()
     {
         World.Reset();
-        string log = Log(() =>
+        string log = World.Log(() =>
         {
             LuaHelper.SendAdjustEvent("tok_a");
             LuaHelper.SendAdjustEvent("tok_b", 2.5);
@@ -196,7 +186,7 @@ public class PayTests
         // Two starts reach a completed update; only the first sends the first-update event.
         AppFacade.Instance.AddManager<ConfigManager>("ConfigManager");
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + FreePort());
-        string log = Log(() =>
+        string log = World.Log(() =>
         {
             for (int start = 0; start < 2; start++)
             {

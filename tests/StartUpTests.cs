@@ -59,7 +59,7 @@ public class StartUpTests
         GameObject gm = Host.BuildScene();
         World.Frames(1);
         UnityEngine.Debug.logger.logEnabled = true;
-        string log = PayTests.Log(() => { Object.Destroy(gm); World.Frames(1); });
+        string log = World.Log(() => { Object.Destroy(gm); World.Frames(1); });
         Assert.Contains("Unload connections:>", log);
         Assert.DoesNotContain("Exception", log);
     }

@@ -29,6 +29,19 @@ public static class World
     }
 
     /// <summary>
+    /// What the action wrote to the console.
+    /// </summary>
+    public static string Log(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try { action(); }
+        finally { Console.SetOut(console); }
+        return log.ToString();
+    }
+
+    /// <summary>
     /// Runs frames until the condition holds; false when it did not within the time.
     /// </summary>
     public static bool RunUntil(Func<bool> condition, double seconds = 10)
