@@ -48,24 +48,22 @@ public class AssetTests
         Assert.NotSame(prefab, resources.GetAsset("ui/panel", "Panel", typeof(GameObject), this));
     }
 
-    class DestroyOnStart : MonoBehaviour
-    {
-        void Start() { Destroy(gameObject); }
-    }
-
     [Fact]
-    public void APrefabLoaderDestroyedBeforeItsBundleArrivesHoldsNothing()
+    public void ABundleADestroyedPrefabLoaderLetGoIsUnloadedWhenItsNextRequesterReturnsIt()
     {
         ResourceManager resources = Start();
         GameObject holder = new GameObject("Holder");
         PrefabLoader loader = holder.AddComponent<PrefabLoader>();
         loader.BundlePath = "ui/panel";
         loader.AssetName = "Panel";
-        holder.AddComponent<DestroyOnStart>();
-        World.Frames(2);
+        Assert.True(World.RunUntil(() => holder.transform.childCount == 1));
+        Object.Destroy(holder);
+        World.Frames(1);
 
-        Object prefab = resources.GetAsset("ui/panel", "Panel", typeof(GameObject), "another requester");
-        resources.ReturnAllByRequester("another requester", true, true);
+        GameObject other = new GameObject("Other");
+        ELTools.ResourceManager.Instance.CloneAsset("ui/panel", "Panel", other);
+        Object prefab = resources.GetAsset("ui/panel", "Panel", typeof(GameObject), other);
+        ELTools.ResourceManager.Instance.ReturnAllByRequester(other, true, true);
         Assert.NotSame(prefab, resources.GetAsset("ui/panel", "Panel", typeof(GameObject), this));
     }
 

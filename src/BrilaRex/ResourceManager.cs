@@ -106,7 +106,7 @@ namespace BrilaRex
 
         /// <summary>
         /// Loads the assets and calls back on a later frame, even when the requester is destroyed
-        /// by then; a destroyed requester holds nothing.
+        /// by then.
         /// </summary>
         public void RequestAssetsFromBundle(string abName, string[] assetNames, Type[] types, GameObject requester, Action<string, string[], Type[]> onLoaded)
         {
@@ -116,7 +116,7 @@ namespace BrilaRex
         private IEnumerator RequestAssets(string abName, string[] assetNames, Type[] types, GameObject requester, Action<string, string[], Type[]> onLoaded)
         {
             yield return null;
-            for (int i = 0; requester != null && i < assetNames.Length; i++)
+            for (int i = 0; i < assetNames.Length; i++)
             {
                 GetAsset(abName, assetNames[i], types[i], requester);
             }
@@ -161,10 +161,14 @@ namespace BrilaRex
         }
 
         /// <summary>
-        /// Thorough also destroys the assets loaded from it; clones stay.
+        /// Thorough also destroys the assets loaded from it; clones stay. No requester holds it after.
         /// </summary>
         public void UnloadAssetBundle(string abName, bool isThorough)
         {
+            foreach (List<string> bundles in m_bundlesByRequester.Values)
+            {
+                bundles.Remove(abName);
+            }
             AssetBundle bundle;
             if (m_bundles.TryGetValue(abName, out bundle))
             {
