@@ -122,6 +122,16 @@ public class BehaviourTests
         ui.CallBack("Bag");
         ui.CallBack("Bag");
         Assert.Equal(1, called);
+
+        // A page asked for again before its callback arrives is still asked for, and a Lua
+        // callback hears the page once.
+        LuaFunction done = (LuaFunction)Util.CallMethod("UI", "Recorder", "done")[0];
+        ui.HidePage("Shop", null, done);
+        Assert.Equal("HidePage Shop", Log());
+        ui.CallBack("Shop");
+        ui.CallBack("Shop");
+        Assert.Equal("done", Log());
+        Assert.False(done.IsAlive);
     }
 
     class ProgressStyle : BaseLoadStyle
@@ -157,6 +167,12 @@ public class BehaviourTests
         Assert.Equal("Battle", Application.loadedLevelName);
         Assert.True(old == null);
         Assert.True(style != null);
+
+        // Once it has loaded, the same scene loads again.
+        scenes.LoadScene("Battle", op => style.seen.Add(-1f));
+        World.Frames(4);
+        Assert.Equal("SceneChanged Battle", Log());
+        Assert.Equal(-1f, style.seen[style.seen.Count - 1]);
     }
 
     [Fact]

@@ -50,9 +50,9 @@ namespace BrilaRex
         public void LoadSceneBase(string newSceneName, Action<AsyncOperation> action = null, LuaFunction luafunc = null,
                                    Action<AsyncOperation> OnLoaded = null, LuaFunction luaOnLoaded = null)
         {
-            // The last requested name is never cleared, so a request for that same scene, even
-            // after it has loaded, is ignored.
-            if (this.newSceneName == newSceneName)     //防止双击
+            // A request for the scene still loading is ignored; once it has loaded, the same
+            // scene can be loaded again.
+            if (this.newSceneName == newSceneName && loadSceneAsync != null)     //防止双击
             {
                 return;
             }

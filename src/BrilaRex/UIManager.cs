@@ -75,7 +75,8 @@ namespace BrilaRex {
 			rot.pageName=pageName;
 			rot.luaFunc=func;
 			rot.sharpFunc=action;
-			m_LoadRequests.Add(pageName,rot);
+			// A newer request for the page takes the place of one still waiting for its callback.
+			m_LoadRequests[pageName]=rot;
 			return rot;
 		}
 
@@ -87,6 +88,11 @@ namespace BrilaRex {
 				if(req.sharpFunc!=null) {
 					req.sharpFunc();
 					req.sharpFunc=null;
+				}
+				if(req.luaFunc!=null) {
+					req.luaFunc.Call();
+					req.luaFunc.Dispose();
+					req.luaFunc=null;
 				}
 			}
 		}
