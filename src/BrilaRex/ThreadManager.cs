@@ -28,14 +28,18 @@ namespace BrilaRex {
 
 		void OnUpdate() {
 			while (true) {
+				// The event runs outside the lock, so AddEvent never waits for it.
+				AbstractThreadEvent ev=null;
 				lock(m_lockObject) {
 					if(events.Count>0) {
-						AbstractThreadEvent ev=events.Dequeue();
-						try{
-							ev.UpdateEvent();
-						}catch(Exception exe){
-							Debug.LogError(exe.Message);
-						}
+						ev=events.Dequeue();
+					}
+				}
+				if(ev!=null) {
+					try{
+						ev.UpdateEvent();
+					}catch(Exception exe){
+						Debug.LogError(exe.Message);
 					}
 				}
 				Thread.Sleep(1);
