@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using BrilaRex;
 using UnityEngine;
 using Xunit;
@@ -88,7 +90,52 @@ public class UpdateManagerTests
             Assert.True(World.RunUntil(() => File.Exists(Data("files1.txt"))));
             Assert.Equal("one", File.ReadAllText(Data("Extra/One.txt")));
             Assert.Equal(File.ReadAllText(server.File("Lua/Main.lua")), File.ReadAllText(Data("Lua/Main.lua")));
+            // The update completes once, after the last list: login is asked for once.
+            Assert.True(World.RunUntil(() => ResourceCheckTests.StartLoginCommand.Count == 1));
+            World.RunUntil(() => ResourceCheckTests.StartLoginCommand.Count > 1, 1);
+            Assert.Equal(1, ResourceCheckTests.StartLoginCommand.Count);
         }
+    }
+
+    [Fact]
+    public void FilesServedWithoutLengthsArriveWholeAndAFileMissingOnTheServerEndsTheUpdateWithAnError()
+    {
+        using (UpdateServer server = new UpdateServer(false))
+        {
+            server.Change("Gone.txt", "gone");
+            File.Delete(server.File("Gone.txt"));
+            UpdateManager manager = Start();
+            AppFacade.Instance.RegisterCommand("UpdateMessage", typeof(UpdateMessageRecorder));
+            UpdateMessageRecorder.States.Clear();
+            manager.StartCoroutine(manager.OnUpdateResource());
+            Assert.True(World.RunUntil(() => UpdateMessageRecorder.States.Count > 0));
+            Assert.Equal(UpdateState.error, Assert.Single(UpdateMessageRecorder.States));
+            Assert.Equal(File.ReadAllText(server.File("Lua/Main.lua")), File.ReadAllText(Data("Lua/Main.lua")));
+            Assert.False(File.Exists(Data("files.txt")));
+        }
+    }
+
+    class BlockingEvent : AbstractThreadEvent
+    {
+        public readonly ManualResetEvent Running = new ManualResetEvent(false);
+        public readonly ManualResetEvent Release = new ManualResetEvent(false);
+        public override void UpdateEvent() { Running.Set(); Release.WaitOne(); }
+    }
+
+    [Fact]
+    public void AnEventRunningOnTheWorkerLeavesAddEventFree()
+    {
+        Start();
+        ThreadManager threads = AppFacade.Instance.GetManager<ThreadManager>("ThreadManager");
+        BlockingEvent running = new BlockingEvent();
+        threads.AddEvent(running);
+        Assert.True(World.RunUntil(() => running.Running.WaitOne(0)));
+        BlockingEvent next = new BlockingEvent();
+        next.Release.Set();
+        bool added = Task.Run(() => threads.AddEvent(next)).Wait(1000);
+        running.Release.Set();
+        Assert.True(added);
+        Assert.True(next.Running.WaitOne(5000));
     }
 
     [Fact]

@@ -8,20 +8,25 @@ using System.Text.RegularExpressions;
 
 /// <summary>
 /// The update server for a test: python's http.server on a free port, serving its own copy of
-/// example/server, with GAME_SERVER_URL pointing at it.
+/// example/server, with GAME_SERVER_URL pointing at it. Without lengths, it sends no
+/// Content-Length and ends each body by closing the connection.
 /// </summary>
 public sealed class UpdateServer : IDisposable
 {
     readonly Process m_Process;
     public readonly string Folder = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
 
-    public UpdateServer()
+    const string NoLengths = "import functools,http.server as h,sys;"
+        + "H=type('H',(h.SimpleHTTPRequestHandler,),{'send_header':lambda s,k,v:k=='Content-Length' or h.SimpleHTTPRequestHandler.send_header(s,k,v)});"
+        + "h.test(functools.partial(H,directory=sys.argv[1]),port=0,bind='127.0.0.1')";
+
+    public UpdateServer(bool lengths = true)
     {
         Copy(Path.Combine(World.Repo, "example/server"), Folder);
         // The example's Lua main connects a socket to the game server; its failing connection
         // would be reported to the tests that follow.
         Change("Lua/Main.lua", "function Main() end\n");
-        m_Process = Process.Start(new ProcessStartInfo("python3", "-u -m http.server 0 --bind 127.0.0.1 --directory " + Folder)
+        m_Process = Process.Start(new ProcessStartInfo("python3", lengths ? "-u -m http.server 0 --bind 127.0.0.1 --directory " + Folder : "-u -c \"" + NoLengths + "\" " + Folder)
         {
             UseShellExecute = false,
             RedirectStandardOutput = true,

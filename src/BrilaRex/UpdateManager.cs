@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Net;
 using UnityEngine;
@@ -47,6 +48,7 @@ namespace BrilaRex {
 
 		private Dictionary<string,DownDatas> waitDownload_Dic=new Dictionary<string, DownDatas>();
 		private List<string> downloadFiles=new List<string>();
+		private List<string> failedFiles=new List<string>();
 		private long downsize=0;
 		private long curLoadSize = 0;
 		private long addLoadSize = 0;
@@ -76,10 +78,12 @@ namespace BrilaRex {
 			Debug.Log(url + fileName);
 			yield return www.Send();
 			if(www.error!=null ||www.responseCode!=200){
+				www.Dispose();
 				OnUpdateFailed(string.Empty);
 				yield break;
 			}
 			string destFilesText=www.downloadHandler.text;
+			www.Dispose();
 			string[] destFiles = destFilesText.Split('\n');
 			Dictionary<string,string> srcFiles=new Dictionary<string,string>();
 			if(File.Exists(srcFile)) {
@@ -156,6 +160,10 @@ namespace BrilaRex {
 					DownData data=dds.list[i];
 					BeginDownload(data.urlfile, data.localfile);
 					while(!IsDownOK(data.localfile)) {
+						if(IsDownFailed(data.localfile)) {
+							OnUpdateFailed(data.localfile);
+							yield break;
+						}
 						yield return new WaitForEndOfFrame();
 					}
 					curLoadSize+=data.size;
@@ -185,13 +193,16 @@ namespace BrilaRex {
 			downloadSign = PlayerPrefs.GetInt(DLS);
 			
 			yield return new WaitForEndOfFrame();
-			yield return DownFiles(AppConst.fileList);
+			yield return DownFiles(AppConst.fileList, downloadSign <= 1);
 			for (int i = 1; i < downloadSign; i++) {
-				yield return DownFiles(string.Format(AppConst.packageFilesPre, i));
+				yield return DownFiles(string.Format(AppConst.packageFilesPre, i), i == downloadSign - 1);
 			}
 		}
 
-		IEnumerator DownFiles(string fileName) {
+		/// <summary>
+		/// Only the last list initializes the resources and reports the update complete.
+		/// </summary>
+		IEnumerator DownFiles(string fileName, bool last) {
 			string srcFile = Util.DataPath + fileName;
 			WWW www=new WWW(url + fileName);
 			yield return www;
@@ -249,6 +260,10 @@ namespace BrilaRex {
 					string fileUrl = url + f;
 					BeginDownload(fileUrl, localfile);
 					while(!IsDownOK(localfile)) {
+						if(IsDownFailed(localfile)) {
+							OnUpdateFailed(localfile);
+							yield break;
+						}
 						yield return new WaitForEndOfFrame();
 					}
 				}
@@ -256,6 +271,9 @@ namespace BrilaRex {
 			yield return new WaitForEndOfFrame();
 			File.Delete(srcFile);
 			File.WriteAllText(srcFile,destFilesText);
+			if(!last) {
+				yield break;
+			}
 			ResManager.Initialize("StreamingAssets",
 			                      () =>
 			                      {
@@ -284,7 +302,10 @@ namespace BrilaRex {
 			case "UpdateExtract":{
 			} break;
 			case "UpdateDownload":{ //下载完成时
-				downloadFiles.Add(data.evParam.ToString());
+				lock(downloadFiles) downloadFiles.Add(data.evParam.ToString());
+			} break;
+			case "UpdateFailed":{
+				lock(downloadFiles) failedFiles.Add(data.evParam.ToString());
 			} break;
 			}
 		}
@@ -297,7 +318,14 @@ namespace BrilaRex {
 		/// 是否文件已经下载
 		/// </summary>
 		bool IsDownOK(string file) {
-			return downloadFiles.Contains(file);
+			lock(downloadFiles) return downloadFiles.Contains(file);
+		}
+
+		/// <summary>
+		/// Whether the file's download failed; the failure is taken, so a later try starts afresh.
+		/// </summary>
+		bool IsDownFailed(string file) {
+			lock(downloadFiles) return failedFiles.Remove(file);
 		}
 
 		private static bool IsUnderDataPath(string localfile) {
@@ -317,6 +345,7 @@ namespace BrilaRex {
 
 			using (WebClient wc=new WebClient()) {
 				wc.DownloadProgressChanged+=new DownloadProgressChangedEventHandler(ProgressChanged);
+				wc.DownloadFileCompleted+=new AsyncCompletedEventHandler(DownloadCompleted);
 				wc.DownloadFileAsync(new Uri(url),currDownFile);
 			}
 		}
@@ -324,10 +353,10 @@ namespace BrilaRex {
 		void ProgressChanged(object sender,DownloadProgressChangedEventArgs e){
 			string show=Util.CountSizeString(curLoadSize+e.BytesReceived)+"/"+Util.CountSizeString(downsize);
 			facade.SendMessageCommand("UpdateProgress", show, null);
+		}
 
-			if(e.ProgressPercentage==100 && e.BytesReceived==e.TotalBytesToReceive) {
-				OnThreadCompleted(new NotiData("UpdateDownload",currDownFile));
-			}
+		void DownloadCompleted(object sender,AsyncCompletedEventArgs e){
+			OnThreadCompleted(new NotiData(e.Error==null ? "UpdateDownload" : "UpdateFailed",currDownFile));
 		}
 	}
 }

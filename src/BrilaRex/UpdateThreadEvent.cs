@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Net;
 using System.Security.Cryptography;
 using UnityEngine;
@@ -27,7 +28,7 @@ namespace BrilaRex
 
         /// <summary>
         /// evParams[0] is the source URL and evParams[1] the destination path. The download runs
-        /// asynchronously and reports through ProgressChanged.
+        /// asynchronously, reports through ProgressChanged and ends in Completed.
         /// </summary>
         public override void UpdateEvent()
         {
@@ -36,6 +37,7 @@ namespace BrilaRex
             {
                 webClient.DownloadProgressChanged +=
                    new DownloadProgressChangedEventHandler(ProgressChanged);
+                webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(Completed);
                 webClient.DownloadFileAsync(
                     new Uri(address),
                     evParams[1].ToString());
@@ -50,15 +52,17 @@ namespace BrilaRex
             facade.SendMessageCommand("UpdateProgress", ((float)(curLoadSize + e.BytesReceived))
                 / downSize, str);
             Debug.Log("下载：" + str);
-            // Completion fires only once every expected byte has arrived, and it passes on the
-            // saved file path.
-            if (e.ProgressPercentage == 100
-                &&
-                e.BytesReceived == e.TotalBytesToReceive
-                &&
-                func != null)
+        }
+
+        /// <summary>
+        /// Fires once the file is written, whether or not the server sent its length, and passes
+        /// on the saved file path; a failed download is passed on as UpdateFailed.
+        /// </summary>
+        private void Completed(object sender, AsyncCompletedEventArgs e)
+        {
+            if (func != null)
             { 
-                func(new NotiData("UpdateDownload", evParams[1].ToString()));
+                func(new NotiData(e.Error == null ? "UpdateDownload" : "UpdateFailed", evParams[1].ToString()));
             }
         }
     }

@@ -40,5 +40,7 @@ namespace UnityEngine.Networking
         public long responseCode { get { return m_ResponseCode; } }
 
         public DownloadHandler downloadHandler { get { return m_Handler; } }
+
+        public void Dispose() { }
     }
 }
