@@ -121,8 +121,20 @@ namespace BrilaRex
                         UnityEngine.Debug.Log ("!!!!!!!!!!!!!!Start copy file to persistent");
                         LuaHelper.SendTimeInfoByHttp(Enum_MainTime.startCopyToPersistentDataPath);
                         FirstPage.Instance.ShowLoading();
-                        // Unity .meta files are left out of the copy.
-                        string[] files = Directory.GetFiles(Application.streamingAssetsPath, "*.*", SearchOption.AllDirectories).Where(file => !file.EndsWith(".meta")).ToArray<string>();
+                        // Unity .meta files are left out of the copy. The package on Android
+                        // cannot be listed, so there the files are the ones its file list names,
+                        // and the list itself.
+                        string[] files;
+                        if (Application.platform == RuntimePlatform.Android)
+                        {
+                            WWW list = new WWW(Util.AppContentPath() + AppConst.fileList);
+                            yield return list;
+                            files = list.text.Split('\n').Where(line => line.Trim() != string.Empty).Select(line => Util.AppContentPath() + line.Split('|')[0].Trim()).Concat(new[] { Util.AppContentPath() + AppConst.fileList }).ToArray<string>();
+                        }
+                        else
+                        {
+                            files = Directory.GetFiles(Application.streamingAssetsPath, "*.*", SearchOption.AllDirectories).Where(file => !file.EndsWith(".meta")).ToArray<string>();
+                        }
 
                         {
                             int i = 0;
@@ -351,11 +363,11 @@ namespace BrilaRex
                             // under dataPath instead of treating it as a rooted path.
                             if (entry.IsDirectory && entry.Name.StartsWith("\\"))
                             {
-                                name = entry.Name.Replace("\\", string.Empty);
+                                name = entry.Name.TrimStart('\\');
                             }                        
                             if (name.StartsWith("/"))
                             {
-                                name = name.Replace("/", string.Empty);
+                                name = name.TrimStart('/');
                             }
                             string filePath = System.IO.Path.Combine(dataPath, name);                        
                             string directoryPath = System.IO.Path.GetDirectoryName(filePath);
@@ -589,16 +601,21 @@ namespace BrilaRex
             m_pingTimer += Time.deltaTime;
             if (m_pingTimer >= m_pingInterval)
             {
-                // Ticks become ms through the factor 0.0001. The average divides in integers
-                // first: 5,000,000 ticks over 4 samples is 1,250,000, reported as 125; with no
-                // samples it is 0.
-                LuaHelper.SendPingInfoByHttp(
-                    Mathf.RoundToInt(m_totalPing/Math.Max(m_pingTimes,1)*0.0001f),
-                    Mathf.RoundToInt(m_minPing*0.0001f),
-                    Mathf.RoundToInt(m_maxPing*0.0001f),
-                    Mathf.RoundToInt(m_pingInterval),
-                    m_pingTimes);
-                ResetPing();
+                // Under the lock that SaveSN and ChargeOffSN take, so no sample comes between the
+                // report and the reset.
+                lock (m_lockObj)
+                {
+                    // Ticks become ms through the factor 0.0001. The average divides in integers
+                    // first: 5,000,000 ticks over 4 samples is 1,250,000, reported as 125; with no
+                    // samples it is 0.
+                    LuaHelper.SendPingInfoByHttp(
+                        Mathf.RoundToInt(m_totalPing/Math.Max(m_pingTimes,1)*0.0001f),
+                        Mathf.RoundToInt(m_minPing*0.0001f),
+                        Mathf.RoundToInt(m_maxPing*0.0001f),
+                        Mathf.RoundToInt(m_pingInterval),
+                        m_pingTimes);
+                    ResetPing();
+                }
             }
         }
 
