@@ -141,7 +141,9 @@ namespace BrilaRex
 			// Assets are returned and callbacks disposed before the Lua table is released.
 			ReturnAllAssetsAndClones();
             ClearTouchEvent();
-			luaClassIntance.Dispose();
+			if (luaClassIntance != null) {
+				luaClassIntance.Dispose();
+			}
 			luaClassIntance = null;
 			Util.ClearMemory();
 			Debug.Log("~" + name + " was destroy!");

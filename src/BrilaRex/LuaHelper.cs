@@ -217,7 +217,7 @@ namespace BrilaRex
         public static string LoadChatFileFromDisk(int playerID, string file)
         {
             string folder = "/ChatRecord/" + playerID;
-            string chatPath = string.Format("%s/%s.cr", folder, file);
+            string chatPath = string.Format("{0}/{1}.cr", folder, file);
 
             if (!Directory.Exists(Util.DataPath + folder))
             {

@@ -180,7 +180,10 @@ namespace BrilaRex {
                 ret = CreateNewItem();
             }
 
-            ret.gameObject.SetActive(true);
+            // Null when the item could not be cloned.
+            if (ret != null) {
+                ret.gameObject.SetActive(true);
+            }
 
             return ret;
         }
@@ -233,6 +236,9 @@ namespace BrilaRex {
                 if (i >= startIndex && i <= endIndex) {
                     if (m_itemStatus[i] == null) {
                         ScrollViewHandlerItem itemObj = ActiveItem();
+                        if (itemObj == null) {
+                            continue;
+                        }
                         itemObj.name = i.ToString();
                         m_itemStatus[i] = itemObj;
                         itemObj.transform.SetParent(content);

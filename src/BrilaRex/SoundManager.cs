@@ -96,6 +96,8 @@ namespace BrilaRex{
 			if(!audioClip && audioSource)
 			{
 				audioClip=UnityEngine.Object.Instantiate(audioSource);
+				audioClip.transform.SetParent(m_effectNode);
+				audioClip.name=name;
 				m_audios.Add(audioClip);
 			}
 
@@ -258,7 +260,7 @@ namespace BrilaRex{
 				AudioSource ass=m_audios[i];
 				if(ass==null) {
 					m_audios.RemoveAt(i);
-					return;
+					continue;
 				}
 				
 				if(users.Contains(ass.clip.name) && !ass.isPlaying) {
