@@ -28,5 +28,13 @@ public class EncryptTests
         Assert.True(a.Equals(b));
         Assert.Equal(a.GetHashCode(), b.GetHashCode());
         Assert.True(a != c);
+
+        // Null and other types compare unequal, without throwing.
+        EncryptInt none = null;
+        Assert.False(a == null);
+        Assert.True(a != none);
+        Assert.True(none == null);
+        Assert.False(a.Equals(null));
+        Assert.False(a.Equals(42));
     }
 }

@@ -138,11 +138,15 @@ public class SyncTests
         }
         Assert.Equal(new[] { "1:logic", "2:logic", "3:run 3 ops 11;delete;logic", "4:run 4 ops 12;delete;logic", "5:run 5 ops 13;delete;logic", "5:" }, steps);
 
-        // 37 frames behind with nDriftFactor 4: 9 steps in one update.
+        // 37 frames behind with nDriftFactor 4: 9 steps in one update, each of one FrameDelta.
         GameSync.Instance.RevDataInSyncToLogicQueue(SyncCaller.Data(40));
         GameSync.Instance.UpdateSynce();
         Assert.Equal(14u, sync.CurFrameNum);
-        Assert.Equal(9, caller.Take().Split(';').Length);
+        Assert.Equal(string.Join(";", System.Linq.Enumerable.Repeat("logic 0.001", 9)), caller.Take());
+
+        // Syncing to a frame sets logic time to that frame's, whatever ran before.
+        sync.SyncCurFrame(20);
+        Assert.Equal(20ul, sync.LogicFrameTick);
 
         sync.FrameSpeed = 5;
         Assert.Equal(LockStepSync.MAX_FRAME_SPEED, sync.FrameSpeed);
@@ -166,6 +170,14 @@ public class SyncTests
         World.Frames(1);
         GameSync.Instance.UpdateSynce();
         Assert.Equal("run 7 ops 1;delete;run 3 ops 2;delete;logic 0.1", caller.Take());
+
+        // Without a game logic the frames still run.
+        GameSync.Instance.Create(GameSyncType.LockStep, new UDTLHClient(), caller);
+        GameSync.Instance.GetISync<LockStepSync>().SetIsSingle(true);
+        GameSync.Instance.RevDataInSyncToLogicQueue(SyncCaller.Data(8, 3));
+        World.Frames(1);
+        GameSync.Instance.UpdateSynce();
+        Assert.Equal("run 8 ops 3;delete", caller.Take());
     }
 
     [Fact]
@@ -232,10 +244,10 @@ public class RandomTests
         for (int i = 0; i < 50; i++) Assert.Equal(1, random.RandomByWeightsAndExcepts(new[] { 0, 2 }, weights));
         Assert.Equal(new[] { 0, 4, 0 }, weights);
 
-        // Hit counts the equal draw: 0 of 1 always hits, 0 of 2 about half the time.
-        for (int i = 0; i < 50; i++) Assert.True(random.Hit(0, 1));
+        // Hit is possibility out of denominator: 0 of 1 never hits, 1 of 2 about half the time.
+        for (int i = 0; i < 50; i++) Assert.False(random.Hit(0, 1));
         int hits = 0;
-        for (int i = 0; i < 1000; i++) if (random.Hit(0, 2)) hits++;
+        for (int i = 0; i < 1000; i++) if (random.Hit(1, 2)) hits++;
         Assert.InRange(hits, 420, 580);
     }
 }

@@ -42,16 +42,19 @@ namespace BrilaRex
 		/// </summary>
 		public static bool operator ==(EncryptInt _a, EncryptInt _b)
 		{
+			if (ReferenceEquals(_a, null) || ReferenceEquals(_b, null))
+				return ReferenceEquals(_a, _b);
 			return (_a.Value == _b.Value);
 		}
 		
 		public static bool operator !=(EncryptInt _a , EncryptInt _b)
 		{
-			return !(_a.Value == _b.Value);
+			return !(_a == _b);
 		}
 		public override bool Equals(object obj)
 		{
-			return Value.Equals ( (obj as EncryptInt).Value );
+			EncryptInt other = obj as EncryptInt;
+			return !ReferenceEquals(other, null) && Value.Equals ( other.Value );
 		}
 		public override int GetHashCode()
 		{

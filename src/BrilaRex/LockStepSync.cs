@@ -157,8 +157,8 @@ namespace BrilaRex
 		{
 	
 			CurFrameNum = curFrame * KeyFrameRate;
-			// This adds to LogicFrameTick rather than replacing it.
-			LogicFrameTick += (FrameDelta * CurFrameNum);
+			// Logic time is that of the frame synced to, whatever ran before.
+			LogicFrameTick = (FrameDelta * CurFrameNum);
 			SetKeyFrameIndex (curFrame);
 			ResetStartTime ();
 		}
@@ -173,8 +173,10 @@ namespace BrilaRex
 	    public int tryCount = 0;
 		private void UpdateMultiFrame ()
 		{
-            // Requires a non-null gameLogic.
-            gameLogic.UpdateTail();
+            // The game logic is optional, as in UpdateGameFrame.
+            if (gameLogic != null) {
+                gameLogic.UpdateTail();
+            }
 
 			// Catch-up budget: 40 frames behind with nDriftFactor 4 allows up to 10 steps. If the
 			// client is ahead, the unsigned difference wraps, and the clamp still allows one pass.
@@ -239,8 +241,8 @@ namespace BrilaRex
                             }
                         }
 
-						// Passes the accumulated lag in seconds, not FrameDelta.
-						UpdateGameFrame(tAppRunCost / 1000f);
+						// Each catch-up step is one fixed FrameDelta, in seconds.
+						UpdateGameFrame(FrameDelta / 1000f);
                         nTryCount--;
                     }
                 }
@@ -254,7 +256,9 @@ namespace BrilaRex
 		public void UpdateSingleFrame ()
 		{
 
-            gameLogic.UpdateTail();
+            if (gameLogic != null) {
+                gameLogic.UpdateTail();
+            }
             // Real frame time is clamped to 0..100 ms so a stall cannot produce a huge step.
             // Queued commands run at once, with no frame matching.
             long nCostMs = (long)(Time.deltaTime * 1000);
@@ -271,7 +275,7 @@ namespace BrilaRex
 
             if (nCostMs > 0)
             {
-                gameLogic.UpdateLogic(nCostMs / 1000f);
+                UpdateGameFrame(nCostMs / 1000f);
             }
 		}
 		

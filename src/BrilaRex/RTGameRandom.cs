@@ -12,9 +12,9 @@ namespace BrilaRex
         public bool Hit(int possibility, int denominator)
         {
             int value = this.RandomInt(denominator);
-            // Equality counts, so possibility 0 still hits on a draw of 0; denominator 0 always
-            // draws 0.
-            if (value <= possibility)
+            // A draw below possibility hits: possibility out of denominator, so 0 never hits;
+            // denominator 0 always draws 0.
+            if (value < possibility)
             {
                 return true;
             }
