@@ -141,6 +141,13 @@ public class UdtlhTests
             byte[] packet = server.Available > 0 ? server.Receive(ref from) : new byte[16];
             return IPAddress.NetworkToHostOrder(BitConverter.ToInt32(packet, 12)) == 4;
         }));
+
+        // Two messages still unacknowledged go out a datagram each: 16 header bytes and 2.
+        client.SendMessage(0x601, new byte[1]);
+        client.SendMessage(0x602, new byte[2]);
+        byte[] second = null;
+        Assert.True(NetWorld.Pump(client, () => server.Available > 0 && (second = server.Receive(ref from)).Length > 17));
+        Assert.Equal(18, second.Length);
         client.Close();
         server.Close();
     }

@@ -305,6 +305,8 @@ namespace BrilaRex
                 {
                     foreach (var item in messageSendQueue.Values)
                     {
+                        // One message a datagram.
+                        sendWriter.Reset();
                         sendWriter.writer.Write(item.ReadBytesAll());
                         var packetTmp = sendWriter.ReadBytesAll();
                         client.Send(packetTmp, packetTmp.Length);
