@@ -189,9 +189,25 @@ public class ComponentTests
         Frame();
         Assert.Equal(c.m_maxDistance, c.m_curDistance);
         Assert.Equal(c.m_maxDistance, Vector3.Distance(c.transform.position, target.position), 3);
+        c.m_cameraScaleSpeed = 1;
         Input.SetAxis("Mouse ScrollWheel", 1);
         Frame();
+        // Zooming in after zooming out starts where the target is (the world center), not where
+        // the zoom-out started.
+        Assert.Equal(0, target.position.x, 4);
+        c.m_cameraScaleSpeed = 1e6f;
+        Frame();
         Assert.Equal(c.m_minDistance, c.m_curDistance);
+
+        // A pinch: two steps of 30 px pass the 50 px threshold together and zoom out.
+        c.m_mouseMode = false;
+        foreach (float x in new float[] { 300, 270, 240 })
+        {
+            TouchPhase phase = x == 300 ? TouchPhase.Began : TouchPhase.Moved;
+            Input.SetTouches(new Touch { phase = phase }, new Touch { phase = phase, position = new Vector2(x, 0) });
+            Frame();
+        }
+        Assert.Equal(c.m_maxDistance, c.m_curDistance);
     }
 
     [Fact]

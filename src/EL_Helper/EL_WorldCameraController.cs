@@ -260,6 +260,13 @@ namespace EL_Helper
                         m_scaleCenter = m_worldCenter;
                         m_scaleCenter.y = m_tranWorldCameraTarget.position.y;
                     }
+					else if(m_scaleDir != dir && dir == 1)
+					{
+						m_scaleRemainDistance = m_curDistance - m_minDistance;
+						m_startScalePoint = m_tranWorldCameraTarget.position;
+                        m_scaleCenter = GetTouchPoint(Input.mousePosition);
+                        m_scaleCenter.y = m_tranWorldCameraTarget.position.y;
+                    }
 					m_scaleDir = dir;
 
                     // Scroll up (+1) shrinks the distance, which zooms in.
@@ -343,8 +350,8 @@ namespace EL_Helper
                         m_lastTouchPoint_1 = Input.GetTouch(1).position;
 
                         float distance = Vector2.Distance(m_lastTouchPoint_0, m_lastTouchPoint_1);                        
-                        // Frames whose change in spread is below the threshold still update
-                        // m_lastTouchDistance, so a slow pinch never builds up enough to zoom.
+                        // The spread is measured from the last zoom step, so a slow pinch builds
+                        // up to the threshold over several frames.
                         float step = Mathf.Abs(distance - m_lastTouchDistance);
 
                         if (step >= m_doubleTouchMoveThreshold)
@@ -359,12 +366,18 @@ namespace EL_Helper
                                 m_scaleCenter = m_worldCenter;
                                 m_scaleCenter.y = m_tranWorldCameraTarget.position.y;
                             }
+                            else if (m_scaleDir != dir && dir == 1)
+                            {
+                                m_scaleRemainDistance = m_curDistance - m_minDistance;
+                                m_startScalePoint = m_tranWorldCameraTarget.position;
+                                m_scaleCenter = GetTouchPoint(Vector2.Lerp(m_lastTouchPoint_1, m_lastTouchPoint_0, 0.5f));
+                            }
                             m_scaleDir = dir;
 
                             m_curDistance -= m_scaleDir * Time.deltaTime * m_cameraScaleSpeed;
                             m_curDistance = Mathf.Clamp(m_curDistance, m_minDistance, m_maxDistance);
+                            m_lastTouchDistance = distance;
                         }
-                        m_lastTouchDistance = distance;
                     }
                     
                 }
