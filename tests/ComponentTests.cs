@@ -95,6 +95,9 @@ public class ComponentTests
         Assert.Equal(4f, mat.GetFloat("_MaxX"));
         rt.sizeDelta = new Vector2(6, 3);
         Assert.Equal(new[] { 0f, 0f, 6f, 3f }, new[] { mat.GetFloat("_MinX"), mat.GetFloat("_MinY"), mat.GetFloat("_MaxX"), mat.GetFloat("_MaxY") });
+        rt.anchoredPosition = new Vector2(1, 1);
+        World.Frames(1);
+        Assert.Equal(1f, mat.GetFloat("_MinX"));
     }
 
     [Fact]

@@ -18,8 +18,8 @@ namespace DOW{
 	
 	    /// <summary>
 	    /// The clip rect is (left, bottom, right, top) in world space. It is read from the
-	    /// RectTransform on first access and then cached until the rect changes. Setting a
-	    /// different value pushes it to every registered material.
+	    /// RectTransform on first access and then cached until the rect changes or moves.
+	    /// Setting a different value pushes it to every registered material.
 	    /// </summary>
 	    public Vector4 bounds{
 		    get{
@@ -55,6 +55,15 @@ namespace DOW{
 		    base.OnRectTransformDimensionsChange();
 		    inited = false;
 		    SetClipBoundForMaterials();
+	    }
+	
+	    // A move sends no dimension change, so the bounds follow it here.
+	    void LateUpdate(){
+		    if(transform.hasChanged){
+			    transform.hasChanged = false;
+			    inited = false;
+			    SetClipBoundForMaterials();
+		    }
 	    }
 	
 	    public void SetClipBoundForMaterials(){

@@ -59,6 +59,7 @@ namespace UnityEngine
                 this.rotation = rotation;
             }
             EngineLoop.ActiveChanged(before);
+            Changed();
             DimensionsChanged();
         }
 
@@ -119,19 +120,31 @@ namespace UnityEngine
         public virtual Vector3 localPosition
         {
             get { return m_LocalPosition; }
-            set { m_LocalPosition = value; }
+            set { m_LocalPosition = value; Changed(); }
         }
 
         public Quaternion localRotation
         {
             get { return m_LocalRotation; }
-            set { m_LocalRotation = value; }
+            set { m_LocalRotation = value; Changed(); }
         }
 
         public Vector3 localScale
         {
             get { return m_LocalScale; }
-            set { m_LocalScale = value; }
+            set { m_LocalScale = value; Changed(); }
+        }
+
+        /// <summary>
+        /// Set when this transform or one above it moves, turns, scales or changes parent; true
+        /// from the start, and only code sets it false.
+        /// </summary>
+        public bool hasChanged { get; set; } = true;
+
+        internal void Changed()
+        {
+            hasChanged = true;
+            foreach (Transform child in m_Children) child.Changed();
         }
 
         public Vector3 position
@@ -143,7 +156,7 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
-            set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+            set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
 
         public Vector3 eulerAngles
@@ -182,6 +195,7 @@ namespace UnityEngine
         internal void DimensionsChanged()
         {
             if (!(this is RectTransform)) return;
+            Changed();
             EngineLoop.SendMessage(gameObject, "OnRectTransformDimensionsChange");
             foreach (Transform child in m_Children.ToArray()) child.DimensionsChanged();
         }
@@ -240,13 +254,14 @@ namespace UnityEngine
             {
                 m_AnchoredPosition = (Vector2)value - AnchorReference;
                 m_LocalPosition.z = value.z;
+                Changed();
             }
         }
 
         public Vector2 anchoredPosition
         {
             get { return m_AnchoredPosition; }
-            set { m_AnchoredPosition = value; }
+            set { m_AnchoredPosition = value; Changed(); }
         }
 
         public Vector2 anchorMin
