@@ -25,8 +25,8 @@ namespace EL_Helper
 			// init
 			m_objBar.SetActive(false);
 			m_btnStart.gameObject.SetActive(true);
-			// The listener is added on every ShowView, so showing the view twice calls
-			// ClickStartGame twice per click.
+			// Removed first, so showing the view again does not add the listener twice.
+			m_btnStart.onClick.RemoveListener(ClickStartGame);
 			m_btnStart.onClick.AddListener(ClickStartGame);
 		}
 

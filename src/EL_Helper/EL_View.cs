@@ -29,7 +29,7 @@ namespace EL_Helper
             // Sets the offsets relative to the anchors; with stretched anchors this fills the
             // parent.
             RectTran.offsetMin = Vector2.zero;
-            RectTran.offsetMax = Vector2.one;
+            RectTran.offsetMax = Vector2.zero;
         }
 
         public virtual void Reset()

@@ -13,6 +13,8 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
 
+        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
+
         public void RemoveAllListeners() { m_Calls.Clear(); }
 
         public void Invoke()
