@@ -54,10 +54,10 @@ namespace BrilaRex {
 		
 		public abstract void OnReceivedMessage(IReader iReader);
 		
-		protected static void AddConnectState(int ConnectStateCode, ByteBuffer buffer)
+		protected static void AddConnectState(int code, ByteBuffer buffer)
 		{
 			lock (m_lockCSQ) {
-				connectStateQueue.Enqueue (new KeyValuePair<int, ByteBuffer> (ConnectStateCode, new ByteBuffer (buffer.ToBytes ())));
+				connectStateQueue.Enqueue (new KeyValuePair<int, ByteBuffer> (code, new ByteBuffer (buffer.ToBytes ())));
 			}
 		}
 		

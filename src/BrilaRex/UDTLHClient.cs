@@ -93,7 +93,7 @@ namespace BrilaRex
                 mThread.Start();
                 var buf = new ByteBuffer();
                 buf.WriteString(Name);
-                AddConnectState(101, buf);
+                AddConnectState(ConnectStateCode.Connect, buf);
             }
             catch (Exception e)
             {
@@ -180,11 +180,11 @@ namespace BrilaRex
             {
                 SRevCIndex = SerRevIndex;
             }
-            var reader = iReader.ReadBytesAll();
+            var payload = iReader.ReadBytesAll();
             // Queued and acknowledged under one lock, so dispatch cannot take the index between.
             lock (m_lockObject_Read)
             {
-                AddMessage(CliIndex, type, new ByteBuffer(reader));
+                AddMessage(CliIndex, type, new ByteBuffer(payload));
 
                 if (CliIndex > CRevSIndex)
                 {
@@ -314,10 +314,10 @@ namespace BrilaRex
                 }
                 else
                 {
-                    // With nothing to resend, a header-only packet of type 302 and index -1 still
+                    // With nothing to resend, a header-only packet of type UDTLHNullMessage and index -1 still
                     // carries the acknowledgement.
                     sendWriter.writer.Write(IPAddress.HostToNetworkOrder((short)14));
-                    sendWriter.writer.Write(IPAddress.HostToNetworkOrder((short)302));
+                    sendWriter.writer.Write(IPAddress.HostToNetworkOrder(ConnectStateCode.UDTLHNullMessage));
                     sendWriter.writer.Write(IPAddress.HostToNetworkOrder(SessionId));
                     sendWriter.writer.Write(IPAddress.HostToNetworkOrder(-1));
                     sendWriter.writer.Write(IPAddress.HostToNetworkOrder(CRevSIndex));
