@@ -18,7 +18,7 @@ public class EXPNetStateCommand : ICommand
 		// Network, others to the net manager. Unknown keys are ignored.
 		switch (keyValue.Key)
         {
-            case 101:
+            case ConnectStateCode.Connect:
 				string mType = keyValue.Value.ReadString();
 				if (mType.Contains("socket"))
 				{
@@ -29,7 +29,7 @@ public class EXPNetStateCommand : ICommand
                     LuaHelper.GetNetManager().OnConnect(mType);
 				}
                 break;
-            case 102:
+            case ConnectStateCode.Exception:
 				string ex_mType = keyValue.Value.ReadString();
 				if (ex_mType.Contains("socket"))
 				{
@@ -40,7 +40,7 @@ public class EXPNetStateCommand : ICommand
                     LuaHelper.GetNetManager().OnException(ex_mType);
 				}
                 break;
-            case 103:
+            case ConnectStateCode.Disconnect:
 				string di_mType = keyValue.Value.ReadString();
 				if (di_mType.Contains("socket"))
 				{		

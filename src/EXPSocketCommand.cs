@@ -13,13 +13,13 @@ public class EXPSocketCommand : ICommand
         }
 
         var keyValue = (KeyValuePair<int, ByteBuffer>)MessageBody;
-        // Keys below 0x0600 and key 0x824 are dropped; the rest reach Lua with the raw buffer.
+        // Keys below 0x0600 and the DseHeartMessage key are dropped; the rest reach Lua with the raw buffer.
         if (keyValue.Key < 0x0600)
         {
         }
         else
         {
-            if (keyValue.Key == 0x824)
+            if (keyValue.Key == ConnectStateCode.DseHeartMessage)
             {
                 return;
             }
