@@ -114,11 +114,11 @@ namespace BrilaRex {
 		}
 		
 		public short ReadShort() {
-			return (short)reader.ReadInt16();
+			return reader.ReadInt16();
 		}
 		
 		public long ReadLong() {
-			return (long)reader.ReadInt64();
+			return reader.ReadInt64();
 		}
 		
 		public float ReadFloat() {
@@ -135,8 +135,7 @@ namespace BrilaRex {
 		
 		public string ReadString() {
 			UInt16 len = ReadUShort();
-			byte[] buffer=new byte[len];
-			buffer = reader.ReadBytes(len);
+			byte[] buffer = reader.ReadBytes(len);
 			return Encoding.UTF8.GetString(buffer);
 		}
 		
@@ -163,7 +162,7 @@ namespace BrilaRex {
 		
 		public byte[] ReadBytes( int start)
 		{
-			return reader.ReadBytes((int)((int)reader.BaseStream.Length - start));
+			return reader.ReadBytes((int)reader.BaseStream.Length - start);
 		}
 		
 		public byte[] ToBytes() {

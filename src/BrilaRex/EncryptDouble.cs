@@ -43,8 +43,7 @@ namespace BrilaRex
 		
 		public static EncryptDouble Get( double v )
 		{
-			EncryptDouble e = (EncryptDouble)v;
-			return e;
+			return v;
 		}
 		
 		

@@ -44,8 +44,7 @@ namespace BrilaRex
 		
 		public static EncryptFloat Get( float v )
 		{
-			EncryptFloat e = (EncryptFloat)v;
-			return e;
+			return v;
 		}
 		
 		

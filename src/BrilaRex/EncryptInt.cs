@@ -23,8 +23,7 @@ namespace BrilaRex
 		
 		public static EncryptInt Get( int v )
 		{
-			EncryptInt e = (EncryptInt)v;
-			return e;
+			return v;
 		}
 		
 		

@@ -59,7 +59,7 @@ namespace BrilaRex
 		/// </summary>
 		public  T GetISync<T>()
 		{
-			return (T)(object)m_ISync;
+			return (T)m_ISync;
 		}
 	}
 }
