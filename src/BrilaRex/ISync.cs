@@ -17,6 +17,6 @@ namespace BrilaRex
         /// <summary>
         /// The flag defaults to false when no argument is given.
         /// </summary>
-        void SetIsSingle(bool boolean = false);
+        void SetIsSingle(bool isSingle = false);
     }
 }

@@ -90,9 +90,6 @@ namespace BrilaRex
 			// Chosen so that (now - startFrameTime) * speed equals LogicFrameTick in seconds. With
 			// now 10s, speed 2 and tick 4000ms: start = (20 - 4) / 2 = 8, and (10 - 8) * 2 = 4s.
 			startFrameTime = (Time.realtimeSinceStartup * frameSpeed - LogicFrameTick * 0.001f) / frameSpeed;
-			
-			float t0 = Time.realtimeSinceStartup;
-			long test1 = (long)((t0 - startFrameTime) * 1000);
 		}
 
 		public void AddOperation(IOperation op)
@@ -187,20 +184,20 @@ namespace BrilaRex
             int nTryCount = tryCount;
 
             float t0 = Time.realtimeSinceStartup;
-            long test0 = (long)((t0 - startFrameTime) * 1000);
+            long nAppRunTick = (long)((t0 - startFrameTime) * 1000);
             // How far wall time runs ahead of the latest server frame's time. It feeds the jitter
             // average.
-            long test2 = test0 - (SvrFrameIndex * SvrFrameDelta);
-			int nFrameJitter = CalculateJitterDelay (test2);
+            long nServerDelay = nAppRunTick - (SvrFrameIndex * SvrFrameDelta);
+			int nFrameJitter = CalculateJitterDelay (nServerDelay);
             //服务器平滑
-            test0 = (long)(test0 * frameSpeed);
+            nAppRunTick = (long)(nAppRunTick * frameSpeed);
 
             while (nTryCount > 0)
             {
                 long nRealFrameTick = (long)CurFrameNum * (long)FrameDelta;
 
                 //客户端步伐滞后就进行补间
-                long tAppRunCost = test0 - nRealFrameTick;
+                long tAppRunCost = nAppRunTick - nRealFrameTick;
 				tAppRunCost = tAppRunCost - nFrameJitter;
 				// Step only when at least one full FrameDelta is owed after allowing for jitter.
 				if (tAppRunCost >= FrameDelta)
@@ -302,9 +299,9 @@ namespace BrilaRex
 		private const int StatDelayCnt = 30;
 
 
-		public void SetIsSingle(bool boolean = false)
+		public void SetIsSingle(bool isSingle = false)
 		{
-			isSingle = boolean;
+			this.isSingle = isSingle;
 		}
 	}
 }

@@ -50,9 +50,9 @@ namespace BrilaRex
 		{
 			SyncToLogicQueue.Enqueue (frameResolver);
 		}
-		public void SetIsSingle(bool boolean = false)
+		public void SetIsSingle(bool isSingle = false)
 		{
-			isSingle = boolean;
+			this.isSingle = isSingle;
 		}
 
 		public void UpdateSynce ()
