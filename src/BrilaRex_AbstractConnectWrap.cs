@@ -44,8 +44,8 @@ public class BrilaRex_AbstractConnectWrap
 			string ip = ToLua.CheckString(L, 2);
 			// Lua numbers are doubles and the cast truncates toward zero, so a port of 8080.9
 			// arrives as 8080.
-			int num = (int)LuaDLL.luaL_checknumber(L, 3);
-			abstractConnect.SetAddress(ip, num);
+			int port = (int)LuaDLL.luaL_checknumber(L, 3);
+			abstractConnect.SetAddress(ip, port);
 			result = 0;
 		}
 		catch (Exception e)
@@ -96,9 +96,8 @@ public class BrilaRex_AbstractConnectWrap
 		{
 			// Overloads are chosen by stack size plus type check, so a call with three values but
 			// a wrong type falls through to the error branch rather than being coerced.
-			int num = LuaDLL.lua_gettop(L);
-			int num2;
-			if (num == 3 && TypeChecker.CheckTypes(L, 1, typeof(BrilaRex.AbstractConnect), typeof(short), typeof(byte[])))
+			int count = LuaDLL.lua_gettop(L);
+			if (count == 3 && TypeChecker.CheckTypes(L, 1, typeof(BrilaRex.AbstractConnect), typeof(short), typeof(byte[])))
 			{
 				BrilaRex.AbstractConnect abstractConnect = (BrilaRex.AbstractConnect)ToLua.ToObject(L, 1);
 				// The message id is truncated to short; a Lua value outside -32768..32767 does not
@@ -106,26 +105,25 @@ public class BrilaRex_AbstractConnectWrap
 				short msgId = (short)LuaDLL.lua_tonumber(L, 2);
 				byte[] data = ToLua.CheckByteBuffer(L, 3);
 				abstractConnect.SendMessage(msgId, data);
-				num2 = 0;
+				result = 0;
 			}
-			else if (num == 4 && TypeChecker.CheckTypes(L, 1, typeof(BrilaRex.AbstractConnect), typeof(short), typeof(byte[]), typeof(bool)))
+			else if (count == 4 && TypeChecker.CheckTypes(L, 1, typeof(BrilaRex.AbstractConnect), typeof(short), typeof(byte[]), typeof(bool)))
 			{
-				BrilaRex.AbstractConnect abstractConnect2 = (BrilaRex.AbstractConnect)ToLua.ToObject(L, 1);
-				short msgId2 = (short)LuaDLL.lua_tonumber(L, 2);
-				byte[] data2 = ToLua.CheckByteBuffer(L, 3);
+				BrilaRex.AbstractConnect abstractConnect = (BrilaRex.AbstractConnect)ToLua.ToObject(L, 1);
+				short msgId = (short)LuaDLL.lua_tonumber(L, 2);
+				byte[] data = ToLua.CheckByteBuffer(L, 3);
 				// lua_toboolean treats every value except nil and false as true, so a number 0
-				// still passes true for needClear.
-				bool needClear = LuaDLL.lua_toboolean(L, 4);
-				abstractConnect2.SendMessage(msgId2, data2, needClear);
-				num2 = 0;
+				// still passes true for isWaitingBack.
+				bool isWaitingBack = LuaDLL.lua_toboolean(L, 4);
+				abstractConnect.SendMessage(msgId, data, isWaitingBack);
+				result = 0;
 			}
 			else
 			{
 				// luaL_throw raises a Lua error and does not return normally; the assignment only
 				// satisfies the compiler.
-				num2 = LuaDLL.luaL_throw(L, "invalid arguments to method: BrilaRex.AbstractConnect.SendMessage");
+				result = LuaDLL.luaL_throw(L, "invalid arguments to method: BrilaRex.AbstractConnect.SendMessage");
 			}
-			result = num2;
 		}
 		catch (Exception e)
 		{

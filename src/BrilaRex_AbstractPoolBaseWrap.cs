@@ -70,8 +70,8 @@ public class BrilaRex_AbstractPoolBaseWrap
 			// Self plus one boolean; luaL_checkboolean rejects nil, so Lua cannot omit the flag.
 			ToLua.CheckArgsCount(L, 2);
 			BrilaRex.AbstractPoolBase abstractPoolBase = (BrilaRex.AbstractPoolBase)ToLua.CheckObject(L, 1, typeof(BrilaRex.AbstractPoolBase));
-			bool isDeactivate = LuaDLL.luaL_checkboolean(L, 2);
-			abstractPoolBase.ClearKeepInit(isDeactivate);
+			bool keepActive = LuaDLL.luaL_checkboolean(L, 2);
+			abstractPoolBase.ClearKeepInit(keepActive);
 			result = 0;
 		}
 		catch (Exception e)
@@ -89,9 +89,9 @@ public class BrilaRex_AbstractPoolBaseWrap
 			ToLua.CheckArgsCount(L, 3);
 			BrilaRex.AbstractPoolBase abstractPoolBase = (BrilaRex.AbstractPoolBase)ToLua.CheckObject(L, 1, typeof(BrilaRex.AbstractPoolBase));
 			// Truncated to int from the Lua number; negative values are passed on unchecked.
-			int overloadCount = (int)LuaDLL.luaL_checknumber(L, 2);
-			bool isDeactivate = LuaDLL.luaL_checkboolean(L, 3);
-			abstractPoolBase.ClearKeepOvertime(overloadCount, isDeactivate);
+			int second = (int)LuaDLL.luaL_checknumber(L, 2);
+			bool keepInit = LuaDLL.luaL_checkboolean(L, 3);
+			abstractPoolBase.ClearKeepOvertime(second, keepInit);
 			result = 0;
 		}
 		catch (Exception e)
@@ -106,13 +106,13 @@ public class BrilaRex_AbstractPoolBaseWrap
 		int result;
 		try
 		{
-			// Both size and interval are required; neither has a default on the Lua side.
+			// Both sizes are required; neither has a default on the Lua side.
 			ToLua.CheckArgsCount(L, 3);
 			BrilaRex.AbstractPoolBase abstractPoolBase = (BrilaRex.AbstractPoolBase)ToLua.CheckObject(L, 1, typeof(BrilaRex.AbstractPoolBase));
 			// A value such as 10.7 becomes 10 before reaching Resize.
-			int newSize = (int)LuaDLL.luaL_checknumber(L, 2);
-			int interval = (int)LuaDLL.luaL_checknumber(L, 3);
-			abstractPoolBase.Resize(newSize, interval);
+			int initSize = (int)LuaDLL.luaL_checknumber(L, 2);
+			int maxSize = (int)LuaDLL.luaL_checknumber(L, 3);
+			abstractPoolBase.Resize(initSize, maxSize);
 			result = 0;
 		}
 		catch (Exception e)
@@ -129,11 +129,9 @@ public class BrilaRex_AbstractPoolBaseWrap
 		{
 			ToLua.CheckArgsCount(L, 3);
 			BrilaRex.AbstractPoolBase abstractPoolBase = (BrilaRex.AbstractPoolBase)ToLua.CheckObject(L, 1, typeof(BrilaRex.AbstractPoolBase));
-			int newSize = (int)LuaDLL.luaL_checknumber(L, 2);
-			// Same argument shape as Resize, but the third value is passed as count rather than
-			// interval.
-			int count = (int)LuaDLL.luaL_checknumber(L, 3);
-			abstractPoolBase.ResizeImmediate(newSize, count);
+			int initSize = (int)LuaDLL.luaL_checknumber(L, 2);
+			int maxSize = (int)LuaDLL.luaL_checknumber(L, 3);
+			abstractPoolBase.ResizeImmediate(initSize, maxSize);
 			result = 0;
 		}
 		catch (Exception e)

@@ -14,20 +14,20 @@ public class BrilaRex_LuaBehaviourWrap
 		// Naming BaseBehaviour as the base makes members registered for it reachable from
 		// LuaBehaviour objects in Lua.
 		L.BeginClass(typeof(BrilaRex.LuaBehaviour), typeof(BrilaRex.BaseBehaviour), null);
-		L.RegFunction("GetLuaClass", (LuaCSFunction)BrilaRex_LuaBehaviourWrap.GetLuaClass);
-		L.RegFunction("GetLuaClassName", (LuaCSFunction)BrilaRex_LuaBehaviourWrap.GetLuaClassName);
-		L.RegFunction("BindLuaClass", (LuaCSFunction)BrilaRex_LuaBehaviourWrap.BindLuaClass);
-		L.RegFunction("AddTouchEventScrollRect", (LuaCSFunction)BrilaRex_LuaBehaviourWrap.AddTouchEventScrollRect);
-		L.RegFunction("AddTouchEvent", (LuaCSFunction)BrilaRex_LuaBehaviourWrap.AddTouchEvent);
-		L.RegFunction("RemoveTouchEvent", (LuaCSFunction)BrilaRex_LuaBehaviourWrap.RemoveTouchEvent);
-		L.RegFunction("ClearTouchEvent", (LuaCSFunction)BrilaRex_LuaBehaviourWrap.ClearTouchEvent);
-		L.RegFunction("ReturnAllAssetsAndClones", (LuaCSFunction)BrilaRex_LuaBehaviourWrap.ReturnAllAssetsAndClones);
-		L.RegFunction("LuaFunctionDelay", (LuaCSFunction)BrilaRex_LuaBehaviourWrap.LuaFunctionDelay);
-		L.RegFunction("StartCSCoroutine", (LuaCSFunction)BrilaRex_LuaBehaviourWrap.StartCSCoroutine);
-		L.RegFunction("ResetLuaInstance", (LuaCSFunction)BrilaRex_LuaBehaviourWrap.ResetLuaInstance);
+		L.RegFunction("GetLuaClass", BrilaRex_LuaBehaviourWrap.GetLuaClass);
+		L.RegFunction("GetLuaClassName", BrilaRex_LuaBehaviourWrap.GetLuaClassName);
+		L.RegFunction("BindLuaClass", BrilaRex_LuaBehaviourWrap.BindLuaClass);
+		L.RegFunction("AddTouchEventScrollRect", BrilaRex_LuaBehaviourWrap.AddTouchEventScrollRect);
+		L.RegFunction("AddTouchEvent", BrilaRex_LuaBehaviourWrap.AddTouchEvent);
+		L.RegFunction("RemoveTouchEvent", BrilaRex_LuaBehaviourWrap.RemoveTouchEvent);
+		L.RegFunction("ClearTouchEvent", BrilaRex_LuaBehaviourWrap.ClearTouchEvent);
+		L.RegFunction("ReturnAllAssetsAndClones", BrilaRex_LuaBehaviourWrap.ReturnAllAssetsAndClones);
+		L.RegFunction("LuaFunctionDelay", BrilaRex_LuaBehaviourWrap.LuaFunctionDelay);
+		L.RegFunction("StartCSCoroutine", BrilaRex_LuaBehaviourWrap.StartCSCoroutine);
+		L.RegFunction("ResetLuaInstance", BrilaRex_LuaBehaviourWrap.ResetLuaInstance);
 		// Maps Lua == to Unity object equality instead of userdata identity.
-		L.RegFunction("__eq", (LuaCSFunction)BrilaRex_LuaBehaviourWrap.op_Equality);
-		L.RegFunction("__tostring", (LuaCSFunction)ToLua.op_ToString);
+		L.RegFunction("__eq", BrilaRex_LuaBehaviourWrap.op_Equality);
+		L.RegFunction("__tostring", ToLua.op_ToString);
 		L.EndClass();
 	}
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
@@ -41,7 +41,7 @@ public class BrilaRex_LuaBehaviourWrap
 			ToLua.CheckArgsCount(L, 1);
 			BrilaRex.LuaBehaviour luaBehaviour = (BrilaRex.LuaBehaviour)ToLua.CheckObject(L, 1, typeof(BrilaRex.LuaBehaviour));
 			LuaTable luaClass = luaBehaviour.GetLuaClass();
-			ToLua.Push(L, (LuaBaseRef)luaClass);
+			ToLua.Push(L, luaClass);
 			result = 1;
 		}
 		catch (Exception e)
@@ -123,8 +123,8 @@ public class BrilaRex_LuaBehaviourWrap
 			BrilaRex.LuaBehaviour luaBehaviour = (BrilaRex.LuaBehaviour)ToLua.CheckObject(L, 1, typeof(BrilaRex.LuaBehaviour));
 			BrilaRex.EventTriggerListenerType eventTriggerListenerType = (BrilaRex.EventTriggerListenerType)ToLua.CheckObject(L, 2, typeof(BrilaRex.EventTriggerListenerType));
 			UnityEngine.GameObject target = (UnityEngine.GameObject)ToLua.CheckUnityObject(L, 3, typeof(UnityEngine.GameObject));
-			LuaFunction behavedel = ToLua.CheckLuaFunction(L, 4);
-			luaBehaviour.AddTouchEvent(eventTriggerListenerType, target, behavedel);
+			LuaFunction luafunc = ToLua.CheckLuaFunction(L, 4);
+			luaBehaviour.AddTouchEvent(eventTriggerListenerType, target, luafunc);
 			result = 0;
 		}
 		catch (Exception e)

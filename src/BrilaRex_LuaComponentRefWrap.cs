@@ -10,11 +10,11 @@ public class BrilaRex_LuaComponentRefWrap
 	public static void Register(LuaState L)
 	{
 		L.BeginClass(typeof(BrilaRex.LuaComponentRef), typeof(UnityEngine.MonoBehaviour), null);
-		L.RegFunction("GetSize", (LuaCSFunction)BrilaRex_LuaComponentRefWrap.GetSize);
-		L.RegFunction("__eq", (LuaCSFunction)BrilaRex_LuaComponentRefWrap.op_Equality);
-		L.RegFunction("__tostring", (LuaCSFunction)ToLua.op_ToString);
+		L.RegFunction("GetSize", BrilaRex_LuaComponentRefWrap.GetSize);
+		L.RegFunction("__eq", BrilaRex_LuaComponentRefWrap.op_Equality);
+		L.RegFunction("__tostring", ToLua.op_ToString);
 		// Lua reads of ref.obj go to get_obj, and assignments go to set_obj.
-		L.RegVar("obj", (LuaCSFunction)BrilaRex_LuaComponentRefWrap.get_obj, (LuaCSFunction)BrilaRex_LuaComponentRefWrap.set_obj);
+		L.RegVar("obj", BrilaRex_LuaComponentRefWrap.get_obj, BrilaRex_LuaComponentRefWrap.set_obj);
 		L.EndClass();
 	}
 	[MonoPInvokeCallback(typeof(LuaCSFunction))]
@@ -65,7 +65,7 @@ public class BrilaRex_LuaComponentRefWrap
 			obj = ToLua.ToObject(L, 1);
 			BrilaRex.LuaComponentRef luaComponentRef = (BrilaRex.LuaComponentRef)obj;
 			UnityEngine.GameObject[] o = luaComponentRef.obj;
-			ToLua.Push(L, (Array)o);
+			ToLua.Push(L, o);
 			result = 1;
 		}
 		catch (Exception e)
@@ -87,8 +87,8 @@ public class BrilaRex_LuaComponentRefWrap
 			BrilaRex.LuaComponentRef luaComponentRef = (BrilaRex.LuaComponentRef)obj;
 			// The Lua value must convert to GameObject[]. Otherwise the check throws and the catch
 			// reports it.
-			UnityEngine.GameObject[] obj2 = ToLua.CheckObjectArray<UnityEngine.GameObject>(L, 2);
-			luaComponentRef.obj = obj2;
+			UnityEngine.GameObject[] value = ToLua.CheckObjectArray<UnityEngine.GameObject>(L, 2);
+			luaComponentRef.obj = value;
 			result = 0;
 		}
 		catch (Exception e)

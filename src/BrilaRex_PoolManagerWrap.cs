@@ -59,8 +59,7 @@ public class BrilaRex_PoolManagerWrap
 			BrilaRex.PoolManager poolManager = (BrilaRex.PoolManager)ToLua.CheckObject(L, 1, typeof(BrilaRex.PoolManager));
 			string prefabName = ToLua.CheckString(L, 2);
 			GameObject gameObject = poolManager.GetGameObject(prefabName);
-			// The cast picks the Unity-object Push overload instead of the generic object one.
-			ToLua.Push(L, (UnityEngine.Object)gameObject);
+			ToLua.Push(L, gameObject);
 			result = 1;
 		}
 		catch (Exception e)
@@ -79,8 +78,8 @@ public class BrilaRex_PoolManagerWrap
 			ToLua.CheckArgsCount(L, 2);
 			BrilaRex.PoolManager poolManager = (BrilaRex.PoolManager)ToLua.CheckObject(L, 1, typeof(BrilaRex.PoolManager));
 			string key = ToLua.CheckString(L, 2);
-			object @object = poolManager.GetObject(key);
-			ToLua.Push(L, @object);
+			object o = poolManager.GetObject(key);
+			ToLua.Push(L, o);
 			result = 1;
 		}
 		catch (Exception e)
@@ -96,17 +95,17 @@ public class BrilaRex_PoolManagerWrap
 		int result;
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
+			int count = LuaDLL.lua_gettop(L);
 			// ClearAll is overloaded, so the call is dispatched on argument count and types. One
 			// argument clears everything; a manager plus a string clears all pools except the
 			// named one. Any other shape raises a Lua error.
-			if (num == 1 && TypeChecker.CheckTypes(L, 1, typeof(BrilaRex.PoolManager)))
+			if (count == 1 && TypeChecker.CheckTypes(L, 1, typeof(BrilaRex.PoolManager)))
 			{
 				BrilaRex.PoolManager poolManager = (BrilaRex.PoolManager)ToLua.ToObject(L, 1);
 				poolManager.ClearAll();
 				result = 0;
 			}
-			else if (num == 2 && TypeChecker.CheckTypes(L, 1, typeof(BrilaRex.PoolManager), typeof(string)))
+			else if (count == 2 && TypeChecker.CheckTypes(L, 1, typeof(BrilaRex.PoolManager), typeof(string)))
 			{
 				BrilaRex.PoolManager poolManager = (BrilaRex.PoolManager)ToLua.ToObject(L, 1);
 				string exceptPoolName = ToLua.ToString(L, 2);
@@ -156,9 +155,9 @@ public class BrilaRex_PoolManagerWrap
 			GameObject prefab = (GameObject)ToLua.CheckUnityObject(L, 3, typeof(GameObject));
 			// Lua numbers are doubles and the cast truncates toward zero, so 2.9 arrives as 2 and
 			// -1.5 as -1.
-			int num = (int)LuaDLL.luaL_checknumber(L, 4);
-			int num2 = (int)LuaDLL.luaL_checknumber(L, 5);
-			BrilaRex.IGameObjectPool gameObjectPool = poolManager.CreateGameObjectPool(poolName, prefab, num, num2);
+			int initSize = (int)LuaDLL.luaL_checknumber(L, 4);
+			int maxSize = (int)LuaDLL.luaL_checknumber(L, 5);
+			BrilaRex.IGameObjectPool gameObjectPool = poolManager.CreateGameObjectPool(poolName, prefab, initSize, maxSize);
 			ToLua.PushObject(L, gameObjectPool);
 			result = 1;
 		}

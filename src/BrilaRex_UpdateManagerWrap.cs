@@ -10,20 +10,20 @@ public class BrilaRex_UpdateManagerWrap
     public static void Register(LuaInterface.LuaState L)
     {
         L.BeginClass(typeof(BrilaRex.UpdateManager), typeof(BrilaRex.BaseManager), null);
-        L.RegFunction("OnUpdateResourceHaveStat", (LuaInterface.LuaCSFunction)OnUpdateResourceHaveStat);
-        L.RegFunction("DownloadStart", (LuaInterface.LuaCSFunction)DownloadStart);
-        L.RegFunction("OnDownloadResource", (LuaInterface.LuaCSFunction)OnDownloadResource);
-        L.RegFunction("OnUpdateResource", (LuaInterface.LuaCSFunction)OnUpdateResource);
-        L.RegFunction("OnDownloadFile", (LuaInterface.LuaCSFunction)OnDownloadFile);
+        L.RegFunction("OnUpdateResourceHaveStat", OnUpdateResourceHaveStat);
+        L.RegFunction("DownloadStart", DownloadStart);
+        L.RegFunction("OnDownloadResource", OnDownloadResource);
+        L.RegFunction("OnUpdateResource", OnUpdateResource);
+        L.RegFunction("OnDownloadFile", OnDownloadFile);
         // Lua's == on two UpdateManager objects goes to op_Equality rather than comparing
         // references.
-        L.RegFunction("__eq", (LuaInterface.LuaCSFunction)op_Equality);
-        L.RegFunction("__tostring", (LuaInterface.LuaCSFunction)LuaInterface.ToLua.op_ToString);
+        L.RegFunction("__eq", op_Equality);
+        L.RegFunction("__tostring", LuaInterface.ToLua.op_ToString);
         // Each RegVar pairs a getter and a setter, so Lua reads and assigns DLS, downloadSign and
         // url like plain fields.
-        L.RegVar("DLS", (LuaInterface.LuaCSFunction)get_DLS, (LuaInterface.LuaCSFunction)set_DLS);
-        L.RegVar("downloadSign", (LuaInterface.LuaCSFunction)get_downloadSign, (LuaInterface.LuaCSFunction)set_downloadSign);
-        L.RegVar("url", (LuaInterface.LuaCSFunction)get_url, (LuaInterface.LuaCSFunction)set_url);
+        L.RegVar("DLS", get_DLS, set_DLS);
+        L.RegVar("downloadSign", get_downloadSign, set_downloadSign);
+        L.RegVar("url", get_url, set_url);
         L.EndClass();
     }
     /// <summary>

@@ -26,10 +26,10 @@ public class DOW_InverseMaskPanelWrap
 		int result;
 		try
 		{
-			int num = LuaDLL.lua_gettop(L);
+			int count = LuaDLL.lua_gettop(L);
 			// The overload is picked by stack size, and that count includes the panel itself: 2
 			// means panel plus Rect, 5 means panel plus x, y, width and height.
-			if (num == 2 && TypeChecker.CheckTypes(L, 1, typeof(DOW.InverseMaskPanel), typeof(UnityEngine.Rect)))
+			if (count == 2 && TypeChecker.CheckTypes(L, 1, typeof(DOW.InverseMaskPanel), typeof(UnityEngine.Rect)))
 			{
 				DOW.InverseMaskPanel inverseMaskPanel = (DOW.InverseMaskPanel)ToLua.ToObject(L, 1);
 				UnityEngine.Rect rect = (UnityEngine.Rect)ToLua.ToObject(L, 2);
@@ -37,14 +37,14 @@ public class DOW_InverseMaskPanelWrap
 				// Returning 0 tells Lua that no values were pushed.
 				result = 0;
 			}
-			else if (num == 5 && TypeChecker.CheckTypes(L, 1, typeof(DOW.InverseMaskPanel), typeof(float), typeof(float), typeof(float), typeof(float)))
+			else if (count == 5 && TypeChecker.CheckTypes(L, 1, typeof(DOW.InverseMaskPanel), typeof(float), typeof(float), typeof(float), typeof(float)))
 			{
-				DOW.InverseMaskPanel inverseMaskPanel2 = (DOW.InverseMaskPanel)ToLua.ToObject(L, 1);
+				DOW.InverseMaskPanel inverseMaskPanel = (DOW.InverseMaskPanel)ToLua.ToObject(L, 1);
 				float x = (float)LuaDLL.lua_tonumber(L, 2);
 				float y = (float)LuaDLL.lua_tonumber(L, 3);
 				float width = (float)LuaDLL.lua_tonumber(L, 4);
 				float height = (float)LuaDLL.lua_tonumber(L, 5);
-				inverseMaskPanel2.SetTouchRect(x, y, width, height);
+				inverseMaskPanel.SetTouchRect(x, y, width, height);
 				result = 0;
 			}
 			else
