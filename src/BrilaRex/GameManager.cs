@@ -35,7 +35,7 @@ namespace BrilaRex
         private readonly object m_lockObj = new object();
 
         /// <summary>
-        /// actually we need clear pool frequently
+        /// Seconds between checks for replies that are overdue.
         /// </summary>
         private float checkInterval = 1f;
         private float checkTimer;
@@ -129,11 +129,11 @@ namespace BrilaRex
                         {
                             WWW list = new WWW(Util.AppContentPath() + AppConst.fileList);
                             yield return list;
-                            files = list.text.Split('\n').Where(line => line.Trim() != string.Empty).Select(line => Util.AppContentPath() + line.Split('|')[0].Trim()).Concat(new[] { Util.AppContentPath() + AppConst.fileList }).ToArray<string>();
+                            files = list.text.Split('\n').Where(line => line.Trim() != string.Empty).Select(line => Util.AppContentPath() + line.Split('|')[0].Trim()).Concat(new[] { Util.AppContentPath() + AppConst.fileList }).ToArray();
                         }
                         else
                         {
-                            files = Directory.GetFiles(Application.streamingAssetsPath, "*.*", SearchOption.AllDirectories).Where(file => !file.EndsWith(".meta")).ToArray<string>();
+                            files = Directory.GetFiles(Application.streamingAssetsPath, "*.*", SearchOption.AllDirectories).Where(file => !file.EndsWith(".meta")).ToArray();
                         }
 
                         {
@@ -346,7 +346,6 @@ namespace BrilaRex
             yield return new WaitForEndOfFrame();
 
             string zipFilePath = dataPath + "StreamingAssets.zip";
-            int idx = 0;
 
             if (File.Exists(zipFilePath))
             {
@@ -357,7 +356,6 @@ namespace BrilaRex
                     {
                         for (var entry = decompressor.GetNextEntry(); entry != null; entry = decompressor.GetNextEntry())
                         {
-                            idx++;
                             string name = entry.Name;
                             // Leading separators are stripped so Path.Combine keeps the entry
                             // under dataPath instead of treating it as a rooted path.

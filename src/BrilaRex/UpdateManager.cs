@@ -73,7 +73,6 @@ namespace BrilaRex {
 		
 		IEnumerator StatFiles(string fileName) {
 			string srcFile = Util.DataPath + fileName;
-			string message="";
 			UnityWebRequest www=UnityWebRequest.Get(url + fileName);
 			Debug.Log(url + fileName);
 			yield return www.Send();

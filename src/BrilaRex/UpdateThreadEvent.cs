@@ -19,10 +19,10 @@ namespace BrilaRex
         /// curLoadSize counts bytes fetched before this file, so progress covers the whole batch of
         /// downSize bytes.
         /// </summary>
-        public UpdateThreadEvent(long curLoadSize, long downSzie, Action<NotiData> func)
+        public UpdateThreadEvent(long curLoadSize, long downSize, Action<NotiData> func)
         {
             this.curLoadSize = curLoadSize;
-            this.downSize = downSzie;
+            this.downSize = downSize;
             this.func = func;
         }
 
