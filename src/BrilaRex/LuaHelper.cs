@@ -503,7 +503,7 @@ namespace BrilaRex
             {
                 var m = images [i].material;
                 if(m.shader.name != shaderName)
-                    m.shader = Shader.Find("Sprites/SpriteMaskableGray");
+                    m.shader = Shader.Find(shaderName);
                 if (isSet)
                 {
                     m.EnableKeyword("_MAKEGRAY_ON");
@@ -528,7 +528,7 @@ namespace BrilaRex
             {
                 var m = images [i].material;
                 if(m.shader.name != shaderName )
-                    m.shader = Shader.Find("Sprites/SpriteMaskableGray");
+                    m.shader = Shader.Find(shaderName);
                 
                 if (maskable)
                 {

@@ -202,8 +202,8 @@ namespace BrilaRex {
             // The slot list only grows. After a shrink, the extra slots fall past endIndex and
             // their items are released by the refresh.
             if (m_curCellCount > m_itemStatus.Count) {
-                int count1 = m_curCellCount - m_itemStatus.Count;
-                for (int i = 0; i < count1; ++i) {
+                int addCount = m_curCellCount - m_itemStatus.Count;
+                for (int i = 0; i < addCount; ++i) {
                     m_itemStatus.Add(null);
                 }
             }
@@ -221,14 +221,14 @@ namespace BrilaRex {
         }
 
         private void CheckItemStatus(bool enforceRefresh = false) {
-            int curPerLineIndex1 = this.GetCurScrollPerLineIndex();
+            int newPerLineIndex = this.GetCurScrollPerLineIndex();
             // Cells only change when the scroll crosses a line boundary, unless a refresh is
             // forced.
-            if (curPerLineIndex1 == curPerLineIndex && !enforceRefresh) {
+            if (newPerLineIndex == curPerLineIndex && !enforceRefresh) {
                 return;
             }
 
-            curPerLineIndex = curPerLineIndex1;
+            curPerLineIndex = newPerLineIndex;
             int startIndex = curPerLineIndex * perLineMaxCount;
             int endIndex = Mathf.Min(startIndex + maxShowdCellCount - 1, m_curCellCount - 1);
 

@@ -77,7 +77,7 @@ namespace BrilaRex{
 			}
 
 
-			AudioSource audioClip = null;
+			AudioSource idleSource = null;
 			AudioSource audioSource = null;
 			if(fromPool)
 			{
@@ -86,24 +86,24 @@ namespace BrilaRex{
 						audioSource = m_audios[i];
 						if(!m_audios[i].isPlaying)
 						{
-							audioClip = m_audios[i];
+							idleSource = m_audios[i];
 							break;
 						}
 					}
 				}
 			}
 
-			if(!audioClip && audioSource)
+			if(!idleSource && audioSource)
 			{
-				audioClip=UnityEngine.Object.Instantiate(audioSource);
-				audioClip.transform.SetParent(m_effectNode);
-				audioClip.name=name;
-				m_audios.Add(audioClip);
+				idleSource=UnityEngine.Object.Instantiate(audioSource);
+				idleSource.transform.SetParent(m_effectNode);
+				idleSource.name=name;
+				m_audios.Add(idleSource);
 			}
 
-			if(audioClip)
+			if(idleSource)
 			{
-				callback(new UnityEngine.Object[]{audioClip});
+				callback(new UnityEngine.Object[]{idleSource});
 				return;
 			}
 
@@ -193,7 +193,7 @@ namespace BrilaRex{
 			}
 		}
 
-		private void PlayerEffectSource(params UnityEngine.Object[] objs){
+		private void PlayEffectSource(params UnityEngine.Object[] objs){
 			if (objs.Length == 0 || objs[0]==null) {
 				return;
 			}
@@ -231,12 +231,12 @@ namespace BrilaRex{
 			if (EffectMute) {
 				return;
 			}
-			GetAudio(name, true, PlayerEffectSource);
+			GetAudio(name, true, PlayEffectSource);
 		}
 
 		public void PlayBGMFromRes(string name){
 			bool a=Init;
-			AudioClip clip=(AudioClip)Resources.Load<AudioClip>(Path.Combine("AudioClips",name));
+			AudioClip clip=Resources.Load<AudioClip>(Path.Combine("AudioClips",name));
 			if(clip){
 				PlayBGMSource(clip);
 			}

@@ -27,7 +27,7 @@ namespace BrilaRex {
 		/// <param name="arguments">其他参数</param>
 		public void ShowPage(string pageName,int bgType=0,LuaTable arguments=null,Action action=null,LuaFunction func=null)
 		{
-			LoadUIRequest req=createRequest(pageName,action,func);
+			createRequest(pageName,action,func);
 
 			Util.CallMethod("PageManager","ShowPage",pageName,bgType,arguments);
 		}
@@ -38,7 +38,7 @@ namespace BrilaRex {
 		/// <param name="pageName">页面名称</param>
 		public void HidePage(string pageName,Action action=null,LuaFunction func=null)
 		{
-			LoadUIRequest req=createRequest(pageName,action,func);
+			createRequest(pageName,action,func);
 			Util.CallMethod("PageManager","HidePage", pageName);
 		}
 
@@ -51,13 +51,13 @@ namespace BrilaRex {
 		public void ReplacePage(string targetPageName,int bgType = 0, 
 		                                LuaTable arguments = null,Action action=null,LuaFunction func=null)
 		{
-			LoadUIRequest req=createRequest(targetPageName,action,func);
+			createRequest(targetPageName,action,func);
 
 			Util.CallMethod("PageManager","ReplacePage",targetPageName,bgType,arguments);
 		}
 
 		public void HideAllPage(Action action=null,LuaFunction func=null){
-			LoadUIRequest req=createRequest("HideAllPage",action,func);
+			createRequest("HideAllPage",action,func);
 			Util.CallMethod("PageManager","HideAllPage");
 		}
 
@@ -71,13 +71,13 @@ namespace BrilaRex {
 		}
 
 		private LoadUIRequest createRequest(string pageName,Action action=null,LuaFunction func=null) {
-			LoadUIRequest rot=new LoadUIRequest();
-			rot.pageName=pageName;
-			rot.luaFunc=func;
-			rot.sharpFunc=action;
+			LoadUIRequest req=new LoadUIRequest();
+			req.pageName=pageName;
+			req.luaFunc=func;
+			req.sharpFunc=action;
 			// A newer request for the page takes the place of one still waiting for its callback.
-			m_LoadRequests[pageName]=rot;
-			return rot;
+			m_LoadRequests[pageName]=req;
+			return req;
 		}
 
 		public void CallBack(string pageName) {
