@@ -39,7 +39,7 @@ public class Gradient : BaseMeshEffect
 
     void ApplyGradient(List<UIVertex> vertexList, int start, int end)
     {
-        float bottomY = end > 0 ? vertexList[0].position.y : 0, topY = bottomY;
+        float topY = end > 0 ? vertexList[0].position.y : 0, bottomY = topY;
 
         print(end);
         for (int i = 0; i < end; i++)
@@ -48,17 +48,17 @@ public class Gradient : BaseMeshEffect
             var vertex = vertexList[i];
             y = vertex.position.y;
 
-            if (y > bottomY)
-                bottomY = y;
-            else if (y < topY)
+            if (y > topY)
                 topY = y;
+            else if (y < bottomY)
+                bottomY = y;
         }
 
-        float uiElementHeight = topY - bottomY;
+        float uiElementHeight = bottomY - topY;
         for (int i = 0; i < end; i++)
         {
             var vertex = vertexList[i];
-            vertex.color = Color32.Lerp(topColor, bottomColor, (vertex.position.y - bottomY) / uiElementHeight);
+            vertex.color = Color32.Lerp(topColor, bottomColor, (vertex.position.y - topY) / uiElementHeight);
             vertexList[i] = vertex;
         }
     }

@@ -60,7 +60,7 @@ namespace BrilaRex
         /// </summary>
         public static string GetServerConfig(string key)
         {
-            return PlayerPrefs.GetString(ELTools.PackageConfig.ServerConfigPrefixx + key, string.Empty);
+            return PlayerPrefs.GetString(ELTools.PackageConfig.ServerConfigPrefix + key, string.Empty);
         }
     }
 }

@@ -93,13 +93,13 @@ namespace DOW
             {
                 obj = m_LoadedPrefab;
             }
-            int set_offset = 0;
+            int parentOrder = 0;
             UIDepth uiDepth = GetComponentInParent<UIDepth>();
             if (uiDepth)
             {
-               set_offset = uiDepth.order;
+               parentOrder = uiDepth.order;
             }
-            BrilaRex.LuaHelper.SetObjUIOrder(obj, set_offset + UIOrderOffset);
+            BrilaRex.LuaHelper.SetObjUIOrder(obj, parentOrder + UIOrderOffset);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace ELTools
         /// <summary>
         /// Key prefix for stored server config entries.
         /// </summary>
-        public const string ServerConfigPrefixx = "SERVER_CONFIG_";
+        public const string ServerConfigPrefix = "SERVER_CONFIG_";
 
         /// <summary>
         /// The platform folder is always Android, whatever the build target.

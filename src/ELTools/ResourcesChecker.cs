@@ -68,7 +68,7 @@ namespace ELTools
                 int eq = line.IndexOf('=');
                 if (eq > 0)
                 {
-                    PlayerPrefs.SetString(PackageConfig.ServerConfigPrefixx + line.Substring(0, eq).Trim(), line.Substring(eq + 1).Trim());
+                    PlayerPrefs.SetString(PackageConfig.ServerConfigPrefix + line.Substring(0, eq).Trim(), line.Substring(eq + 1).Trim());
                 }
             }
             string version = AppConst.GetServerConfig("Version");
