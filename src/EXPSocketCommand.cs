@@ -13,7 +13,8 @@ public class EXPSocketCommand : ICommand
         }
 
         var keyValue = (KeyValuePair<int, ByteBuffer>)MessageBody;
-        // Keys below 0x0600 and the DseHeartMessage key are dropped; the rest reach Lua with the raw buffer.
+        // Keys below 0x0600 and the DseHeartMessage key are dropped; the rest reach Lua with the
+        // raw buffer.
         if (keyValue.Key < 0x0600)
         {
         }

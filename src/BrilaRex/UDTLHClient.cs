@@ -314,8 +314,8 @@ namespace BrilaRex
                 }
                 else
                 {
-                    // With nothing to resend, a header-only packet of type UDTLHNullMessage and index -1 still
-                    // carries the acknowledgement.
+                    // With nothing to resend, a header-only packet of type UDTLHNullMessage and index
+                    // -1 still carries the acknowledgement.
                     sendWriter.writer.Write(IPAddress.HostToNetworkOrder((short)14));
                     sendWriter.writer.Write(IPAddress.HostToNetworkOrder(ConnectStateCode.UDTLHNullMessage));
                     sendWriter.writer.Write(IPAddress.HostToNetworkOrder(SessionId));
